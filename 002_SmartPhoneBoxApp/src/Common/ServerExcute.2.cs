@@ -1,0 +1,6 @@
+namespace SmartPhoneBoxApp.Common
+{
+    public partial class ServerExcute
+    {
+    }
+}
