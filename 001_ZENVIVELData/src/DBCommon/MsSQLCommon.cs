@@ -116,7 +116,7 @@ namespace ZENVIVEL.Data.DBCommon
             }
         }
 
-        public int ExecuteSQL(string sql)
+        public int ExecuteSQL(string sql, params SqlParameter[] parameters)
         {
             try
             {
@@ -124,6 +124,7 @@ namespace ZENVIVEL.Data.DBCommon
                 using (SqlCommand command = new SqlCommand())
                 {
                     SetMsSQLCommand(command, sql);
+                    command.Parameters.AddRange(parameters);
                     effectRow = command.ExecuteNonQuery();
 
                 }

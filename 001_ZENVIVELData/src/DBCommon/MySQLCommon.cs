@@ -142,7 +142,7 @@ namespace ZENVIVEL.Data.DBCommon
             }
         }
 
-        public int ExecuteSql(string sql)
+        public int ExecuteSql(string sql, params MySqlParameter[] parameters)
         {
             lock (SQLLock)
             {
@@ -156,6 +156,7 @@ namespace ZENVIVEL.Data.DBCommon
                         // open check skips a connection that is already open.
                         OpenMySQLConnection();
                         SetMySQLCommand(command, sql);
+                        command.Parameters.AddRange(parameters);
                         effertRow = command.ExecuteNonQuery();
                         CloseMySQLConnection();
                     }

@@ -151,7 +151,7 @@ namespace ZENVIVEL.Data.DBCommon
         /// </summary>
         /// <param name="sql"></param>
         /// <returns></returns>
-        public int ExecuteSql(string sql)
+        public int ExecuteSql(string sql, params SQLiteParameter[] parameters)
         {
             int count = 0;
             try
@@ -162,6 +162,7 @@ namespace ZENVIVEL.Data.DBCommon
                     using (SQLiteCommand command = new SQLiteCommand())
                     {
                         SetSQLiteCommand(command, sql);
+                        command.Parameters.AddRange(parameters);
                         count = command.ExecuteNonQuery();
 
                     }
