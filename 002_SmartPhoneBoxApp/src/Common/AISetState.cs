@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace SmartPhoneBoxApp.Common
 {
     /// <summary>
@@ -65,5 +67,10 @@ namespace SmartPhoneBoxApp.Common
         /// 数据库没有 应用商店版本根本就不能显示和设置
         /// </summary>
         public string ActionWaitTime { get; set; }
+
+        /// <summary>
+        /// 主流程动作
+        /// </summary>
+        public List<MainActionModel> MainAction { get; set; } = new List<MainActionModel>();
     }
 }

@@ -13,14 +13,11 @@ using System.Data;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Management;
-using static SmartPhoneBoxApp.Win32Common;
 using SmartPhoneBoxApp.Common.MySqlModel;
 using System.Windows.Media.Animation;
-using SmartPhoneBoxApp.Data.Models;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
-using SmartPhoneBoxApp.ViewModels;
 
 namespace SmartPhoneBoxApp.Common
 {

@@ -1,4 +1,3 @@
-using CoreAudioApi;
 using Microsoft.Win32;
 using NAudio.Wave;
 using NPOI.HSSF.UserModel;
@@ -27,7 +26,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
-using SmartPhoneBoxApp.Common.NET;
 using ManagementObject = System.Management.ManagementObject;
 using System.Collections.ObjectModel;
 using System.Runtime.Remoting;

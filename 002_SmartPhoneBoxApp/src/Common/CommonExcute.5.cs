@@ -1,4 +1,3 @@
-using Aliyun.OSS;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -16,11 +15,6 @@ using WpfUIKit.Controls;
 using Ionic.Zip;
 
 using GalaSoft.MvvmLight.Messaging;
-using SmartPhoneBoxApp.Behaviors;
-using SmartPhoneBoxApp.Language;
-using SmartPhoneBoxApp.Message;
-using SmartPhoneBoxApp.Model;
-using SmartPhoneBoxApp.Page.Set;
 using SmartPhoneBoxApp.ViewModel;
 using Newtonsoft.Json;
 using NPOI.SS.Formula;

@@ -2,7 +2,6 @@ using ZENVIVEL.Data;
 using Newtonsoft.Json;
 using SmartPhoneBoxApp.Common.Model;
 using SmartPhoneBoxApp.View;
-using SmartPhoneBoxApp.View.HandSet;
 using SmartPhoneBoxApp.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -10,6 +10,9 @@ namespace SmartPhoneBoxApp.Common
         CONNECTED,
         HANGUP,
         OUTGOING,
-        RINGBACK
+        RINGBACK,
+
+        // 其他调用处对空闲(不在通话中)的叫法
+        FREE = IDLE, LEISURE = IDLE, NONE = IDLE, UNKONW = IDLE
     }
 }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Data.SQLite;
 using System.Windows;
 using NAudio.Wave;
+using YTNlsCommonSDKDotNet;
 
 namespace SmartPhoneBoxApp.Common
 {

@@ -45,5 +45,9 @@ namespace SmartPhoneBoxApp.Common
         EV785A = 31,
         EV782F = 32,
         EV882 = 33,
+        EV710U = 34,
+
+        // 其他调用处对型号未识别的叫法
+        None = UnKnown, Undefined = UnKnown, PhoneBox = UnKnown,
     }
 }

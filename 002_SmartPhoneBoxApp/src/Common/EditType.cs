@@ -6,6 +6,7 @@ namespace SmartPhoneBoxApp.Common
     public enum EditType
     {
         Modify,
-        Add
+        Add,
+        Edit = Modify
     }
 }

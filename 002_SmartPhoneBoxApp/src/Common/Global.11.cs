@@ -12,7 +12,6 @@ using WpfUIKit;
 using System.Data;
 using System.ComponentModel;
 using SmartPhoneBoxApp.View;
-using SmartPhoneBoxApp.Common.DTO;
 
 namespace SmartPhoneBoxApp.Common
 {

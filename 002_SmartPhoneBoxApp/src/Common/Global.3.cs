@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using SmartPhoneBoxApp.Common.MySqlModel;
 using SmartPhoneBoxApp.ViewModel;
-using SmartPhoneBoxApp.Widow;
 using System;
 using System.Collections.Generic;
 using System.Data;

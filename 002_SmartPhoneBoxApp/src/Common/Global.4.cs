@@ -1,6 +1,4 @@
 using ZENVIVEL.Data;
-using SmartPhoneBoxApp.CSharpCommon;
-using SmartPhoneBoxApp.MainFolder;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -204,7 +202,7 @@ namespace SmartPhoneBoxApp.Common
                                         {
                                             // The return only leaves the task lambda, so the lock
                                             // is still released normally.
-                                            if (DeviceInfo.deviceWorkState != DeviceWorkState.Default)
+                                            if (DeviceInfo.deviceWorkState != DeivceWorkState.IDLE)
                                             {
                                                 return;
                                             }

@@ -12,11 +12,8 @@ using WpfUIKit.Controls;
 using NPOI.HPSF;
 using NPOI.HSSF.Record;
 using SmartPhoneBoxApp.Common.MySqlModel;
-using SmartPhoneBoxApp.DbHelper;
 using SmartPhoneBoxApp.View;
-using SmartPhoneBoxApp.View.PopWindow;
 using SmartPhoneBoxApp.ViewModel;
-using SmartPhoneBoxApp.Win;
 
 namespace SmartPhoneBoxApp.Common
 {

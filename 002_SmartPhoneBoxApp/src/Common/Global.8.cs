@@ -1,4 +1,3 @@
-using CoreAudio;
 using ZENVIVEL.Data;
 using NAudio.Wave;
 using NPOI.SS.Formula.Functions;
@@ -7,7 +6,6 @@ using NPOI.XWPF.UserModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SmartPhoneBoxApp.Common.MySqlModel;
-using SmartPhoneBoxApp.Service;
 using SmartPhoneBoxApp.View;
 using SmartPhoneBoxApp.ViewModel;
 using System;

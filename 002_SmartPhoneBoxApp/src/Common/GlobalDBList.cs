@@ -1,4 +1,3 @@
-using SmartPhoneBoxApp.Model;
 using System.Collections.Generic;
 using System.Windows;
 

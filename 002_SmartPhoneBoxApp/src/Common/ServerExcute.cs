@@ -9,7 +9,6 @@ using System;
 using System.IO;
 using System.Net;
 using WebSocketSharp.Server;
-using WindowsFormsApp3;
 
 namespace SmartPhoneBoxApp.Common
 {

@@ -1,10 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json.Linq;
-using PanoramicDataModel;
 using SmartPhoneBoxApp.Common;
-using SmartPhoneBoxApp.ControlValidate;
-using SmartPhoneBoxApp.Language;
 using SmartPhoneBoxApp.View;
 using System;
 using System.Collections.Generic;
@@ -12,7 +9,6 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using WMPLib;
 using WpfUIKit.Controls;
 using Application = System.Windows.Application;
 using Binding = System.Windows.Data.Binding;

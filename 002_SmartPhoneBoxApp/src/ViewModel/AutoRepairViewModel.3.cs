@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.Infrastructure;
-using SmartPhoneBoxApp.Model;
 using System;
 using System.IO;
 using System.Linq;

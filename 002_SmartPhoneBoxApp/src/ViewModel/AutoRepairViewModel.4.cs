@@ -469,7 +469,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 //先强制等待处理状态
                 for (int i = 0; i < 10; i++)
                 {
-                    if (Common.Global.DeviceInfo.deviceWorkState == Common.DeviceWorkState.Idle)
+                    if (Common.Global.DeviceInfo.deviceWorkState == Common.DeivceWorkState.IDLE)
                     {
                         break;
                     }

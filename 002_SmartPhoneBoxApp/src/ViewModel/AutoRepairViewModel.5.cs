@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.CommandWpf;
 using Microsoft.Win32;
 using NAudio.Wave;
 using SmartPhoneBoxApp.Infrastructure;
-using SmartPhoneBoxApp.Model;
 using System;
 using System.IO;
 using System.Threading;
@@ -14,11 +13,9 @@ using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using static SmartPhoneBoxApp.Common.ModuleHelper;
 using WpfUIKit.Controls;
 using System.Management;
 using System.Data.Common;
-using SmartPhoneBoxApp.AutoRepairSubUC;
 
 namespace SmartPhoneBoxApp.ViewModel
 {

@@ -19,7 +19,6 @@ using Newtonsoft.Json;
 using WebSocketSharp;
 using SmartPhoneBoxApp.Infrastructure;
 using System.Windows.Interop;
-using SmartPhoneBoxApp.ViewModel.Items;
 using System.Windows.Media;
 using static SmartPhoneBoxApp.Common.CommonExcute;
 using System.Windows.Media.Media3D;
@@ -27,8 +26,6 @@ using System.Media;
 using NPOI.Util;
 using System.Web;
 using System.Linq.Expressions;
-using static SmartPhoneBoxApp.Common.CommonOSS;
-using static SmartPhoneBoxApp.Common.SettingNames;
 using NPOI.SS.Util;
 
 namespace SmartPhoneBoxApp.ViewModel

@@ -18,7 +18,6 @@ using ZENVIVEL.Data;
 using Microsoft.Win32;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.Common.MySqlModel;
-using SmartPhoneBoxApp.Protocol;
 using SmartPhoneBoxApp.View;
 using WpfUIKit.Controls;
 using static SmartPhoneBoxApp.Common.CommonExcute;

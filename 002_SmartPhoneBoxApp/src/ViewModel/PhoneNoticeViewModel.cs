@@ -355,7 +355,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         Global.SaveCallLogInfoList.Add(callLogInfo);
                     }
                     var currDevice = Global.DeviceList.FirstOrDefault(t => t.deviceName == this.DeviceName);
-                    if (currDevice != null && currDevice.deviceWorkState != EmWorkState.Idle)
+                    if (currDevice != null && currDevice.deviceWorkState != DeivceWorkState.IDLE)
                     {
                         callLogInfo.remark = remarkstr;
                     }

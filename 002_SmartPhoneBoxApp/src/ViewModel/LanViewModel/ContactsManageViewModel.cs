@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.View.LanView;
-using SmartPhoneBoxApp.ViewModel.Common;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using SmartPhoneBoxApp.Common;
-using SmartPhoneBoxApp.Common.Config;
+using static SmartPhoneBoxApp.Common.Config;
 using SmartPhoneBoxApp.Common.MySqlModel;
 using SmartPhoneBoxApp.View.LanView;
 using System;

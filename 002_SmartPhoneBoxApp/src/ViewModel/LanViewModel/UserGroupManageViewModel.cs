@@ -2,8 +2,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.Common.MySqlModel;
-using SmartPhoneBoxApp.Model.Home;
-using SmartPhoneBoxApp.View.Common;
 using SmartPhoneBoxApp.View.LanView;
 using System;
 using System.Collections.Generic;

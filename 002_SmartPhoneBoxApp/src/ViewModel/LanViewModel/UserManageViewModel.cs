@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.Common.MySqlModel;
-using SmartPhoneBoxApp.View.Common;
 using SmartPhoneBoxApp.View.LanView;
 using System;
 using System.Collections.Generic;
