@@ -104,8 +104,9 @@ namespace SmartPhoneBoxApp.Common
         /// 获取结果集
         /// </summary>
         /// <param name="sql"></param>
+        /// <param name="parameters">值参数（@名称）</param>
         /// <returns></returns>
-        public static DataTable GetDataTableBySql(string sql)
+        public static DataTable GetDataTableBySql(string sql, params SQLiteParameter[] parameters)
         {
             try
             {
@@ -116,6 +117,7 @@ namespace SmartPhoneBoxApp.Common
                     using (SQLiteCommand sqliteCommand = new SQLiteCommand())
                     {
                         SetSQLiteCommand(sqliteCommand, sql);
+                        sqliteCommand.Parameters.AddRange(parameters);
                         using (SQLiteDataAdapter da = new SQLiteDataAdapter(sqliteCommand))
                         {
                             da.Fill(ds, "DataSet");
@@ -135,8 +137,9 @@ namespace SmartPhoneBoxApp.Common
         /// 执行sql
         /// </summary>
         /// <param name="sql"></param>
+        /// <param name="parameters">值参数（@名称）</param>
         /// <returns></returns>
-        public static int ExecuteSql(string sql)
+        public static int ExecuteSql(string sql, params SQLiteParameter[] parameters)
         {
             int result = 0;
             try
@@ -147,6 +150,7 @@ namespace SmartPhoneBoxApp.Common
                     using (SQLiteCommand sqliteCommand = new SQLiteCommand())
                     {
                         SetSQLiteCommand(sqliteCommand, sql);
+                        sqliteCommand.Parameters.AddRange(parameters);
                         result = sqliteCommand.ExecuteNonQuery();
                         CloseSQLiteConnection();
                     }

@@ -1,7 +1,8 @@
--- SmartPhoneBoxApp.db（我的文档目录）的表结构，由 Config.CheckSQLiteDB 执行：
--- 缺表则建表，旧文件缺列则按下面的列定义补列。每条语句以分号结束，列定义中不要再用逗号或分号。
+-- Schema of the local SQLite file SmartPhoneBoxApp.db (in the user's Documents folder), run by
+-- Config.CheckSQLiteDB: missing tables are created and, in an older file, missing columns are added
+-- from the definitions below. One statement per ';'; a column definition holds no ',' or ';'.
 
--- 设置（单行，列名即 LocalConfig 属性名小写，值以文本保存，布尔为 'true'/'false'）
+-- Settings: one row, one column per LocalConfig property (lower case), values kept as text, bools as 'true'/'false'.
 CREATE TABLE IF NOT EXISTS config (
     ip TEXT, point TEXT, websocketenable TEXT, logpath TEXT, recordpath TEXT, logenable TEXT, speechrecognenable TEXT,
     appkey TEXT, token TEXT, incallnoticeenable TEXT, outcallnoticeenable TEXT, silence TEXT, recogncallfront TEXT,
@@ -27,23 +28,25 @@ CREATE TABLE IF NOT EXISTS config (
     outlinewait TEXT, dialfirstnumber TEXT, phonemessageenable TEXT, phonemessagewaittime TEXT,
     phonemessagefilename TEXT, phonemessagetime TEXT, restartresetaiandautopush TEXT, recorderrorreconnectdevice TEXT
 );
--- 代码只 update config 再读回，需要一行；hidemenuindex 为空时菜单全部隐藏，默认显示 Config.MenuList 的全部菜单
+-- The code only updates config and reads it back, so the row must exist. An empty hidemenuindex hides the
+-- whole menu, so the row lists every non-system index of Config.MenuList.
 INSERT INTO config (hidemenuindex) SELECT '1,2,3,4,5,7,8,9,10,11,15' WHERE NOT EXISTS (SELECT 1 FROM config);
 
--- 局域网连接（单行，type '0' 单机 '1' 局域网）
+-- LAN connection: one row, read as Rows[0]; type '0' = single PC.
 CREATE TABLE IF NOT EXISTS lanconfig (
     ip TEXT, port TEXT, username TEXT, password TEXT, type TEXT, ftpport TEXT, islanonly TEXT
 );
 INSERT INTO lanconfig (type, islanonly) SELECT '0', '0' WHERE NOT EXISTS (SELECT 1 FROM lanconfig);
 
--- AI 设置（单行，AISetState）
+-- AISetState: one row (updated in place by AISetViewModel).
 CREATE TABLE IF NOT EXISTS aiset (
     aienable TEXT, recogncallfront TEXT, recogncalllast TEXT, username TEXT, password TEXT, silence TEXT,
     actionpassword TEXT, hsbenable TEXT, hsbname TEXT, fastreturn TEXT, aiversion TEXT, actionwaittime TEXT
 );
 INSERT INTO aiset (aienable) SELECT 'false' WHERE NOT EXISTS (SELECT 1 FROM aiset);
 
--- 网站配置（单行，WebConfig）
+-- One-row settings read through Config: WebConfig, WebAIConfig, TimingTaskModel, PeripheralModel,
+-- EasyAIModel, the LAN privilege template (MySqlModel.Privilege) and DiyConfigModel.
 CREATE TABLE IF NOT EXISTS webconfig (
     autorecordenable TEXT, autorecordfilenametype TEXT, autouploadlogenable TEXT, autouploadlogurl TEXT,
     autouploadenable TEXT, autouploadtype TEXT, autouploadurl TEXT, accesskeyid TEXT, accesskeysecret TEXT,
@@ -51,7 +54,6 @@ CREATE TABLE IF NOT EXISTS webconfig (
     txbucket TEXT, txregion TEXT, txcospath TEXT, autouploadlogtype TEXT, audiodownloadpath TEXT
 );
 
--- 网站 AI 规则（单行，WebAIConfig）
 CREATE TABLE IF NOT EXISTS webaiconfig (
     enable TEXT, aitype TEXT, alyappkey TEXT, alyaccesskeyid TEXT, alyaccesskeysecret TEXT, xfappid TEXT,
     xfapikey TEXT, xfapisecret TEXT, bdappid TEXT, bdapikey TEXT, txappid TEXT, txsecretid TEXT, txsecretkey TEXT,
@@ -59,27 +61,23 @@ CREATE TABLE IF NOT EXISTS webaiconfig (
     noisethreshold TEXT, asrchannels TEXT
 );
 
--- 定时任务（单行，TimingTaskModel）
 CREATE TABLE IF NOT EXISTS timingtask (
     enable TEXT, task1enable TEXT, task1startdate TEXT, task1enddate TEXT, task2enable TEXT, task2startdate TEXT,
     task2enddate TEXT, task3enable TEXT, task3startdate TEXT, task3enddate TEXT, task4enable TEXT,
     task4startdate TEXT, task4enddate TEXT
 );
 
--- 辅助设备（单行，PeripheralModel）
 CREATE TABLE IF NOT EXISTS peripheral (
     autoswitchsimenable TEXT, interfaceone TEXT, interfacetwo TEXT, interfacethree TEXT, taskone TEXT, tasktwo TEXT,
     taskthree TEXT, taskwaittransfer TEXT, asisenable TEXT, waittime TEXT, waittransferaudio TEXT, remark TEXT,
     waittransfererroraudio TEXT, cbcallcountswitchsim TEXT, usemulticbenable TEXT
 );
 
--- 简易智能流程（单行，EasyAIModel）
 CREATE TABLE IF NOT EXISTS easyai (
     whenable TEXT, whaudio TEXT, kcbaudio TEXT, xxkcbenable TEXT, xxkcbaudio TEXT, transferenable TEXT,
     cgendenable TEXT, cgendaudio TEXT, sbendaudio TEXT, trueword TEXT, falseword TEXT
 );
 
--- 局域网权限模板（单行，MySqlModel.Privilege）
 CREATE TABLE IF NOT EXISTS privilegemodel (
     id TEXT, userid TEXT, isdeletesms TEXT, isdeletecalllog TEXT, islookallcontacts TEXT, isimportcontacts TEXT,
     ischangecontactscolumn TEXT, isdeletecontacts TEXT, issendsms TEXT, isaddgroup TEXT, iseditgroup TEXT,
@@ -89,12 +87,12 @@ CREATE TABLE IF NOT EXISTS privilegemodel (
     iscontactsreturn TEXT, iscontactsautoreturn TEXT, isexportcallnumber TEXT, isexportcontacts TEXT, isfp TEXT
 );
 
--- 定制开关（单行，DiyConfigModel；quataroversionrun 对应 Config.IsQuataRoVersionRun）
+-- quataroversionrun is Config.IsQuataRoVersionRun.
 CREATE TABLE IF NOT EXISTS diyconfig (
     diyprivilege TEXT, isfp TEXT, quataroversionrun TEXT
 );
 
--- 通话记录
+-- Calls
 CREATE TABLE IF NOT EXISTS calllog (
     id INTEGER PRIMARY KEY AUTOINCREMENT, devicename TEXT, number TEXT, ccid TEXT, type INTEGER, answertime TEXT,
     talktime INTEGER, ringtime INTEGER, transfertype TEXT, dtmf TEXT, airesult TEXT, isrecord TEXT, recordpath TEXT,
@@ -119,7 +117,8 @@ CREATE TABLE IF NOT EXISTS callremarktemplate (
     id INTEGER PRIMARY KEY AUTOINCREMENT, value TEXT
 );
 
--- 联系人：contactscolumn 列出 contactsinfo 的列（isedit 'false' 为系统列），修改列时按它重建 contactsinfo
+-- Contacts: contactscolumn lists the columns of contactsinfo (isedit 'false' = built-in); editing a column
+-- rebuilds contactsinfo from that list, so contactsinfo is only created when missing, never given columns.
 CREATE TABLE IF NOT EXISTS contactsinfo (
     id INTEGER PRIMARY KEY AUTOINCREMENT, groupid INTEGER, name TEXT, phone TEXT, remark TEXT, importdatetime TEXT,
     hmdtype TEXT, dialtime TEXT, dialstate TEXT, talkstate TEXT
@@ -127,14 +126,9 @@ CREATE TABLE IF NOT EXISTS contactsinfo (
 CREATE TABLE IF NOT EXISTS contactscolumn (
     id INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, isedit TEXT
 );
-INSERT INTO contactscolumn (name, isedit) SELECT 'name', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn);
-INSERT INTO contactscolumn (name, isedit) SELECT 'phone', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'phone');
-INSERT INTO contactscolumn (name, isedit) SELECT 'remark', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'remark');
-INSERT INTO contactscolumn (name, isedit) SELECT 'importdatetime', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'importdatetime');
-INSERT INTO contactscolumn (name, isedit) SELECT 'hmdtype', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'hmdtype');
-INSERT INTO contactscolumn (name, isedit) SELECT 'dialtime', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'dialtime');
-INSERT INTO contactscolumn (name, isedit) SELECT 'dialstate', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'dialstate');
-INSERT INTO contactscolumn (name, isedit) SELECT 'talkstate', 'false' WHERE NOT EXISTS (SELECT 1 FROM contactscolumn WHERE name = 'talkstate');
+INSERT INTO contactscolumn (name, isedit) SELECT n, 'false' FROM (SELECT 'name' AS n UNION ALL SELECT 'phone'
+    UNION ALL SELECT 'remark' UNION ALL SELECT 'importdatetime' UNION ALL SELECT 'hmdtype' UNION ALL SELECT 'dialtime'
+    UNION ALL SELECT 'dialstate' UNION ALL SELECT 'talkstate') WHERE NOT EXISTS (SELECT 1 FROM contactscolumn);
 CREATE TABLE IF NOT EXISTS phonecolumns (
     columnname TEXT
 );
@@ -155,7 +149,7 @@ CREATE TABLE IF NOT EXISTS taskremind (
     excutedatetime TEXT, isexcute TEXT, isdial TEXT, issendsms TEXT, phone TEXT, smscontent TEXT
 );
 
--- 短信
+-- SMS
 CREATE TABLE IF NOT EXISTS smstable (
     id INTEGER PRIMARY KEY AUTOINCREMENT, phone TEXT, content TEXT, datetime TEXT, type TEXT, isread TEXT,
     devicename TEXT, ccid TEXT, smsid TEXT, ispush TEXT
@@ -167,7 +161,7 @@ CREATE TABLE IF NOT EXISTS smssendcount (
     devicename TEXT, datetime TEXT, successcount INTEGER, failcount INTEGER
 );
 
--- 语音识别
+-- Speech recognition
 CREATE TABLE IF NOT EXISTS speechrecognaction (
     id INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT, bindingname TEXT, keyword TEXT, audiofile TEXT, smscontent TEXT,
     ishangup TEXT, istransfer TEXT, goto TEXT, gotowait TEXT, waittime TEXT, identtype TEXT, isunrecogn TEXT,
@@ -187,7 +181,7 @@ CREATE TABLE IF NOT EXISTS aiunrecordlog (
     id INTEGER PRIMARY KEY AUTOINCREMENT, datetime TEXT, phone TEXT, unrecordmsg TEXT
 );
 
--- 设备与 SIM
+-- Devices and SIM cards
 CREATE TABLE IF NOT EXISTS ccidphonenumber (
     ccid TEXT, phone TEXT
 );

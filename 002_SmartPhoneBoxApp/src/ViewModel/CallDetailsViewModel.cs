@@ -1558,7 +1558,7 @@ namespace SmartPhoneBoxApp.ViewModel
         /// when its number equals any custom phone column of a contact. CallLogList is replaced as
         /// a whole.
         /// </summary>
-        private void InitCallLog()
+        protected void InitCallLog()
         {
             Task.Factory.StartNew(delegate ()
             {
@@ -1584,6 +1584,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             sql = string.Format("select a.*,b.name,b.smartphoneisowncreate from calllog a left join contactsinfo b on b.phone = '{0}'  where (a.number = '{0}' {1}) order by answertime desc limit 0,40", EscapeSqlValue(ValuePhone), whereList.Count > 0 ? " or " + string.Join(" or ", whereList) : "");
                         }
                     }
+                    sql = CallLogSql(sql);
                     var dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     ObservableCollection<CallLogRecord> obList = new ObservableCollection<CallLogRecord>();
                     // index numbers only the rows that are kept, starting at 1, so skipped rows
@@ -1662,6 +1663,13 @@ namespace SmartPhoneBoxApp.ViewModel
                     CommonExcute.WriteException(ex);
                 }
             });
+        }
+        /// <summary>
+        /// The query InitCallLog runs; CallLogViewModel replaces it to list every call page by page.
+        /// </summary>
+        protected virtual string CallLogSql(string sql)
+        {
+            return sql;
         }
         #endregion
     }
