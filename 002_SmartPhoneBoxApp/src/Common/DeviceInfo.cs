@@ -28,6 +28,10 @@ namespace SmartPhoneBoxApp.Common
         /// </summary>
         public string deviceName { get; set; }
         /// <summary>
+        /// SDK多设备接口和回调里的设备标识，即设备名称
+        /// </summary>
+        public string deviceIndex => deviceName;
+        /// <summary>
         /// 是否是蓝牙设备
         /// </summary>
         public bool isBtDevice { get; set; }

@@ -189,7 +189,6 @@ namespace SmartPhoneBoxApp.Common
         public static readonly object TransferLock = new object();
         public static readonly object UpdateSignLock = new object();
         public static readonly object UpdateInfoDeviceLock = new object();
-        private static readonly object WsResultLock = new object();
 
         #endregion
 
@@ -408,22 +407,6 @@ namespace SmartPhoneBoxApp.Common
             catch (Exception ex)
             {
                 CommonExcute.WriteException(ex);
-            }
-        }
-
-        /// <summary>
-        /// MT7688返回的命令应答，Ws_* 命令按 cid 取走
-        /// </summary>
-        private static void AddWsResult(ServerResult result)
-        {
-            lock (WsResultLock)
-            {
-                WsResultList.Add(result);
-                //只保留最近的应答
-                if (WsResultList.Count > 100)
-                {
-                    WsResultList.RemoveAt(0);
-                }
             }
         }
     }
