@@ -85,6 +85,12 @@ namespace SmartPhoneBoxApp
         [return: MarshalAs(UnmanagedType.I1)] public static extern bool GetSIMService_Multi(string deviceName, ref IntPtr pInfo);//SIMService_t
 
         [DllImport(DLLPath, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)] public static extern bool GetSMSCount_Multi(string deviceName, ref IntPtr pInfo);//SMS_Count
+
+        [DllImport(DLLPath, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)] public static extern bool GetSMSRecord_Multi(string deviceName, byte index, ref IntPtr pInfo);//SMSRecord_t
+
+        [DllImport(DLLPath, CallingConvention = CallingConvention.Cdecl)]
         [return: MarshalAs(UnmanagedType.I1)] public static extern bool GetSignalLevel_Multi(string deviceName, ref IntPtr pInfo);//Signallevel
 
         [DllImport(DLLPath, CallingConvention = CallingConvention.Cdecl)]

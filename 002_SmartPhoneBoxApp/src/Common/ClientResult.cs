@@ -27,5 +27,9 @@ namespace SmartPhoneBoxApp.Common
         /// 目标设备名
         /// </summary>
         public string devicename { get; set; }
+        public string number { get; set; }
+        public string content { get; set; }
+        public string password { get; set; }
+        public string token { get; set; }
     }
 }

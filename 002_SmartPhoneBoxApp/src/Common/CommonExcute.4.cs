@@ -318,7 +318,7 @@ namespace SmartPhoneBoxApp.Common
                 Global.recordOutput = new WaveOut();
                 Global.recordOutput.DeviceNumber = playIndex;
                 Global.recordOutput.Init(Global.recordOutputReader);
-                Global.recordOutput.PlaybackStopped += (object s, StoppedEventArgs a) =>
+                Global.recordOutput.PlaybackStopped += (object s, NAudio.Wave.StoppedEventArgs a) =>
                 {
                     try
                     {

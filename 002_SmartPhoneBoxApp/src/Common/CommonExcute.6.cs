@@ -286,7 +286,7 @@ namespace SmartPhoneBoxApp.Common
 
 
 
-        public static DataTable ToDataTable<T>(ICollection<T> items)
+        public static DataTable ToDataTable<T>(this ICollection<T> items)
         {
             var tb = new DataTable(typeof(T).Name);
 
@@ -336,7 +336,7 @@ namespace SmartPhoneBoxApp.Common
                 return default(T);
             }
         }
-        public static string ObjectToString(object obj)
+        public static string ObjectToString(this object obj)
         {
             try
             {

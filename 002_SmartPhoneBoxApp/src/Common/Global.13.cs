@@ -224,7 +224,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 剪贴板拨号窗口
         /// </summary>
-        public static ClipboardDialView ClipboardDialForm { get; set; }
+        public static View.ClipboardDialView ClipboardDialForm { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

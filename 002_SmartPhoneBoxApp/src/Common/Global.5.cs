@@ -600,7 +600,7 @@ namespace SmartPhoneBoxApp.Common
 
                                             if (currDeviceInfo.NewWebRecordList.Count > 0)
                                             {
-                                                var tempTalkModel = TempTaskList.FirstOrDefault(t => t.devicename == deviceName);
+                                                var tempTalkModel = TempTaskList.FirstOrDefault(t => t.deviceName == deviceName);
                                                 if (tempTalkModel != null)
                                                 {
                                                     currDeviceInfo.ConstTalkID = tempTalkModel.talkID;

@@ -23,5 +23,6 @@ namespace SmartPhoneBoxApp.Common
         /// 呼转标识
         /// </summary>
         public bool isTransfer;
+        public DeviceInfo deviceInfo;
     }
 }

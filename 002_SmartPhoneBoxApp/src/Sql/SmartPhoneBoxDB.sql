@@ -489,3 +489,20 @@ CREATE TABLE IF NOT EXISTS `disconnectedinfo` (
   `updatedatetime` VARCHAR(32),
   `devicestate` VARCHAR(50)
 ) DEFAULT CHARSET=utf8mb4;
+
+-- CommonExcute.InsertDataLog (DataLogModel): who handed contacts to whom
+CREATE TABLE IF NOT EXISTS `datalog` (
+  `ID` INT NOT NULL AUTO_INCREMENT,
+  `Number` VARCHAR(255),
+  `Type` INT,
+  `TypeName` VARCHAR(255),
+  `UserID` INT,
+  `UserName` VARCHAR(255),
+  `OldUserID` VARCHAR(255),
+  `OldUserName` VARCHAR(255),
+  `NewUserID` VARCHAR(255),
+  `NewUserName` VARCHAR(255),
+  `DateTime` DATETIME,
+  `poi` VARCHAR(255),
+  PRIMARY KEY (`ID`)
+) DEFAULT CHARSET=utf8mb4;

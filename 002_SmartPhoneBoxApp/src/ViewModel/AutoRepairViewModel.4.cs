@@ -458,6 +458,44 @@ namespace SmartPhoneBoxApp.ViewModel
         }
 
         /// <summary>
+        /// SIM修复: with a card the module reads (its CCID), the VoLTE setting of this page is
+        /// applied again, the module restarted and its network registration checked (SetVolte).
+        /// isAuto leaves out the result message.
+        /// </summary>
+        private void SIMXF(bool isAuto)
+        {
+            if (!Common.Global.IsDeviceConnected) return;
+            Task.Factory.StartNew(() =>
+            {
+                try
+                {
+                    Common.Global.IsBusy = true;
+                    Common.Global.BusyIndicateMsg = Common.CommonExcute.GetStringByName("zhengzaixiufu");
+                    bool result;
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        result = !string.IsNullOrWhiteSpace(GetCCID()) && SetVolte(VolteEnable);
+                    }
+                    if (!isAuto)
+                    {
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            WpfUIKit.Controls.DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName(result ? "xiufuwancheng" : "xiufushibai"), Common.CommonExcute.GetStringByName(result ? "tishi" : "cuowu"), MessageBoxButton.OK, result ? WpfUIKit.Controls.MessageType.Success : WpfUIKit.Controls.MessageType.Error);
+                        });
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Common.CommonExcute.WriteException(ex);
+                }
+                finally
+                {
+                    Common.Global.IsBusy = false;
+                }
+            });
+        }
+
+        /// <summary>
         /// 执行拨号操作并等待结果返回,结果返回后挂断电话
         /// </summary>
         /// <returns>拨号返回结果（接通算1，未接通算0）</returns>

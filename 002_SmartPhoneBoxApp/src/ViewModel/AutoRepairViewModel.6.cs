@@ -82,7 +82,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         string md12 = "", md27 = "";
                         byte[] bytes;
 
-                        UpdateInfo updateInfo = new UpdateInfo();
+                        UpadteModel updateInfo = new UpadteModel();
                         {
                             md12 = ISPSDK.GetDeviceVersion().ToString();
                             md27 = ISPSDK.GetDeviceID().ToString();

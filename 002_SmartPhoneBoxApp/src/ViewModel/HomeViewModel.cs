@@ -790,7 +790,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     if (Global.CallNumberList != null && Global.CallNumberList.Count > 0)
                     {
-                        CallNumber callNumber = new CallNumber();
+                        Common.CallNumber callNumber = new Common.CallNumber();
                         // Taking the number and marking it called happen under the shared
                         // auto-call lock, so concurrent tasks don't take the same number.
                         lock (RealTimeState.AutoCallLock)
@@ -2022,7 +2022,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                                     autoCallModel.isCalling = true;
 
-                                                    CallNumber callNumber = new CallNumber();
+                                                    Common.CallNumber callNumber = new Common.CallNumber();
                                                     bool isCrashCall = false;
                                                     string sql = string.Empty;
                                                     lock (RealTimeState.AutoCallLock)
