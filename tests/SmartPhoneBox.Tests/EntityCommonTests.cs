@@ -73,7 +73,7 @@ namespace SmartPhoneBox.Tests
         [Fact]
         public void MySQL_LanSchemaThroughTheAppModels()
         {
-            string schema = Path.Combine(AppContext.BaseDirectory, "SmartPhoneBoxDB.sql");
+            string schema = Path.Combine(AppContext.BaseDirectory, "Sql", "SmartPhoneBoxDB.sql");
             var db = new EntityCommon(MySqlServer.CreateDatabase("spb_entity", schema) + "sqltype=mysql;");
             Assert.Equal(SQLType.MySQL, db.SQLType);
 

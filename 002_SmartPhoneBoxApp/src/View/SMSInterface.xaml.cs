@@ -15,8 +15,6 @@ namespace SmartPhoneBoxApp.View
         {
             InitializeComponent();
             _viewModel = this.DataContext as SMSInterfaceViewModel;
-            // 加载完短信记录后视图模型把它滚动到底部
-            _viewModel.ControlList = ControlList;
         }
 
         /// <summary>
@@ -37,6 +35,8 @@ namespace SmartPhoneBoxApp.View
             _viewModel.IsShow = this.IsVisible;
             if (this.IsVisible)
             {
+                // 视图模型共用，显示时才交出本窗口的记录列表，加载后由它滚动到底部
+                _viewModel.ControlList = ControlList;
                 _viewModel.Init();
             }
         }
