@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Threading;
 using System.Windows;
 using SmartPhoneBoxApp.Common;
@@ -58,6 +59,7 @@ namespace SmartPhoneBoxApp
 
             //数据库、图标等文件都按相对路径读取
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            Directory.CreateDirectory("SpeechRecognAction");
             SQLiteCommon.SetConnection("Data Source=SmartPhoneBoxApp.db");
             Config.CheckSQLiteDB(false);
             entityCommon = CreateEntityCommon("EntityCommon");

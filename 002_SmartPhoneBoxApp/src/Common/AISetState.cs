@@ -69,7 +69,7 @@ namespace SmartPhoneBoxApp.Common
         public string ActionWaitTime { get; set; }
 
         /// <summary>
-        /// 主流程动作
+        /// 主流程动作，在 Global.CurrSpeechRegcognActionList 赋值时填入
         /// </summary>
         public List<MainActionModel> MainAction { get; set; } = new List<MainActionModel>();
     }

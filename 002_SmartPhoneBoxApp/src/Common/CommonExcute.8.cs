@@ -418,6 +418,7 @@ namespace SmartPhoneBoxApp.Common
                 }
                 bool usePassword = isCloudManage && cloudManage.DevicePasswordEnable && !string.IsNullOrWhiteSpace(cloudManage.DHBSIMPIN);
                 WriteLog($"[{deviceInfo.deviceName}] 拨号 [{number}] auto=[{isAutoCall}] poll=[{autoPollEnable}] hmdtype=[{hmdType}]");
+                deviceInfo.OutNumber = number;
                 for (int i = 0; i < 3; i++)
                 {
                     timeCount++;

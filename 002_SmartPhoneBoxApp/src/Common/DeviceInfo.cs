@@ -601,7 +601,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// diy使用 是否使用当前设备
         /// </summary>
-        public bool DeviceEnable { get; set; }
+        public bool DeviceEnable { get; set; } = true;
 
         /// <summary>
         /// 设备添加条件部分

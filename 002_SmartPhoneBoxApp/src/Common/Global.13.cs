@@ -101,13 +101,37 @@ namespace SmartPhoneBoxApp.Common
 
         #region 语音识别
 
-        public static List<SpeechRegcognAction> SpeechRegcognActionList { get; set; } = new List<SpeechRegcognAction>();
+        /// <summary>
+        /// 自定义动作列表；正在使用它时，重新加载(先 Clear 再 InitSpeechRecognList)后的新列表随之成为当前列表
+        /// </summary>
+        public static List<SpeechRegcognAction> SpeechRegcognActionList
+        {
+            get { return speechRegcognActionList; }
+            set
+            {
+                if (CurrSpeechRegcognActionList == speechRegcognActionList)
+                {
+                    CurrSpeechRegcognActionList = value;
+                }
+                speechRegcognActionList = value;
+            }
+        }
+        private static List<SpeechRegcognAction> speechRegcognActionList = new List<SpeechRegcognAction>();
         public static List<SpeechRegcognAction> HsbSpeechRegcognActionList { get; set; } = new List<SpeechRegcognAction>();
 
         /// <summary>
-        /// 当前使用的动作列表(自定义或话术包)
+        /// 当前使用的动作列表(自定义或话术包)；其中的主流程动作记入 AISetStateInfo.MainAction
         /// </summary>
-        public static List<SpeechRegcognAction> CurrSpeechRegcognActionList { get; set; } = new List<SpeechRegcognAction>();
+        public static List<SpeechRegcognAction> CurrSpeechRegcognActionList
+        {
+            get { return currSpeechRegcognActionList; }
+            set
+            {
+                currSpeechRegcognActionList = value;
+                AISetStateInfo.MainAction = value.Where(t => t.ismainaction).Select(t => new MainActionModel { maname = t.name }).ToList();
+            }
+        }
+        private static List<SpeechRegcognAction> currSpeechRegcognActionList = new List<SpeechRegcognAction>();
 
         public static List<ActionMaxCountModel> HsbActionMaxCountList { get; set; } = new List<ActionMaxCountModel>();
         public static List<ActionMaxCountModel> CurrActionMaxCountList { get; set; } = new List<ActionMaxCountModel>();

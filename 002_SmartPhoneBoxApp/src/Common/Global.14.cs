@@ -106,6 +106,8 @@ namespace SmartPhoneBoxApp.Common
             {
                 DeviceCallState callState = DeviceCallStateList.FirstOrDefault(t => t.deviceInfo?.deviceName == excuteDeviceInfo.deviceName);
                 AutoCallState autoCall = AutoCallList.FirstOrDefault(t => t.deviceInfo?.deviceName == excuteDeviceInfo.deviceName);
+                //自动修复的拨号测试(AutoRepairViewModel.DialTest)等待的结果：接通为1，未接通为0
+                CallRepairModel repair = CallRepairList.FirstOrDefault(t => t.deviceName == excuteDeviceInfo.deviceName);
                 bool inCall = excuteDeviceInfo.deviceWorkState != DeivceWorkState.IDLE && excuteDeviceInfo.deviceWorkState != DeivceWorkState.HANGUP;
                 CommonExcute.WriteLog($"[{excuteDeviceInfo.deviceName}] 通话状态 [{state}] number=[{number}] 原状态[{excuteDeviceInfo.deviceWorkState}]");
                 SendWsState(ReturnType.RealTimeState, excuteDeviceInfo.deviceName, new { state = (int)state, number });
@@ -161,6 +163,11 @@ namespace SmartPhoneBoxApp.Common
                         }
                         excuteDeviceInfo.deviceWorkState = DeivceWorkState.CONNECTED;
                         stateName = "tonghuazhong";
+                        if (repair != null)
+                        {
+                            repair.type = 1;
+                            repair.isReturn = true;
+                        }
                         CallConnected(excuteDeviceInfo, callState, autoCall);
                         break;
                     default:
@@ -169,6 +176,11 @@ namespace SmartPhoneBoxApp.Common
                         //挂机会上报两次，只处理通话中的那一次
                         if (inCall)
                         {
+                            if (repair != null && !repair.isReturn)
+                            {
+                                repair.type = 0;
+                                repair.isReturn = true;
+                            }
                             CallEnded(excuteDeviceInfo, callState, autoCall);
                         }
                         break;
@@ -200,6 +212,7 @@ namespace SmartPhoneBoxApp.Common
             excuteDeviceInfo.AIDialogResult = string.Empty;
             excuteDeviceInfo.AIAnswerInfoList = new List<AIAnswerInfoModel>();
             excuteDeviceInfo.UnRecordLogList = new List<UnRecordLogModel>();
+            excuteDeviceInfo.CallRecognSignList = new List<string>();
             SaveCallLogInfoList.RemoveAll(t => t == null || t.devicename == excuteDeviceInfo.deviceName);
             SaveCallLogInfoList.Add(new SaveCallLogInfo() { devicename = excuteDeviceInfo.deviceName, deviceInfo = excuteDeviceInfo });
             if (callState != null)
@@ -329,7 +342,8 @@ namespace SmartPhoneBoxApp.Common
                 ringtime = ((int)(answerTime - startTime).TotalSeconds).ToString(),
                 transfertype = saveInfo.isTransfer ? "1" : "0",
                 dtmf = saveInfo.dtmf,
-                airesult = saveInfo.airesult,
+                //挂机关键词的结果优先，否则按本次通话的识别标记取识别标记设置中的分类
+                airesult = saveInfo.airesult ?? (excuteDeviceInfo.CallRecognSignList?.Count > 0 ? CommonExcute.GetCategoryBySign(excuteDeviceInfo.CallRecognSignList) : null),
                 isrecord = string.IsNullOrWhiteSpace(saveInfo.recordpath) ? "0" : "1",
                 recordpath = saveInfo.recordpath,
                 remark = saveInfo.remark,
@@ -341,6 +355,12 @@ namespace SmartPhoneBoxApp.Common
             foreach (AIAnswerInfoModel item in excuteDeviceInfo.AIAnswerInfoList ?? new List<AIAnswerInfoModel>())
             {
                 InsertRow(new AIAnswerRow() { aianswerid = row.number + row.answertime, type = item.type, starttime = item.starttime, content = item.content, audiofile = item.audiofile, startts = item.startts, endts = item.endts });
+            }
+            //未识别的话术记入本地 aiunrecordlog，由未识别记录查询页面读取
+            foreach (UnRecordLogModel item in excuteDeviceInfo.UnRecordLogList ?? new List<UnRecordLogModel>())
+            {
+                SQLiteCommon.ExecuteSql("insert into aiunrecordlog(datetime,phone,unrecordmsg) values(@datetime,@phone,@msg)", new SQLiteParameter("@datetime", endTime.ToString("yyyy-MM-dd HH:mm:ss")),
+                    new SQLiteParameter("@phone", number), new SQLiteParameter("@msg", $"[{item.ActionName}]\r\n{item.UnRecordMsg}"));
             }
             AddCloudTalkTime(new CallLogRecord() { ccid = row.ccid, talktime = row.talktime });
             CallRecord callRecord = new CallRecord()
@@ -362,6 +382,8 @@ namespace SmartPhoneBoxApp.Common
             excuteDeviceInfo.isTransfer = false;
             excuteDeviceInfo.IsBusy = false;
             excuteDeviceInfo.TalkID = null;
+            //空闲时没有当前号码（手动轮询按此判断是否通话中）
+            excuteDeviceInfo.PhoneNumber = null;
             excuteDeviceInfo.LastCallTime = endTime;
             PhoneNotice notice = phoneNoticeList.FirstOrDefault(t => t.deviceInfo == excuteDeviceInfo);
             if (notice != null)

@@ -162,6 +162,7 @@ namespace SmartPhoneBoxApp.Common
                     return "password error";
                 }
                 deviceInfo.TempDeivceEnablePassword = null;
+                deviceInfo.DeviceEnable = true;
                 return null;
             });
         }

@@ -26,7 +26,8 @@ CREATE TABLE IF NOT EXISTS config (
     wcyapikey TEXT, beforedialcheckpin TEXT, showhmdenable TEXT, clipboarddial TEXT, dialshowcontacts TEXT,
     dialautoaddzeroenable TEXT, dialautoaddzeroaera TEXT, dialautoaddzerotype TEXT, saveaudio TEXT, outlinenumber TEXT,
     outlinewait TEXT, dialfirstnumber TEXT, phonemessageenable TEXT, phonemessagewaittime TEXT,
-    phonemessagefilename TEXT, phonemessagetime TEXT, restartresetaiandautopush TEXT, recorderrorreconnectdevice TEXT
+    phonemessagefilename TEXT, phonemessagetime TEXT, restartresetaiandautopush TEXT, recorderrorreconnectdevice TEXT,
+    mt7688url TEXT
 );
 -- The code only updates config and reads it back, so the row must exist. An empty hidemenuindex hides the
 -- whole menu, so the row lists every non-system index of Config.MenuList.
@@ -96,7 +97,8 @@ CREATE TABLE IF NOT EXISTS diyconfig (
 CREATE TABLE IF NOT EXISTS calllog (
     id INTEGER PRIMARY KEY AUTOINCREMENT, devicename TEXT, number TEXT, ccid TEXT, type INTEGER, answertime TEXT,
     talktime INTEGER, ringtime INTEGER, transfertype TEXT, dtmf TEXT, airesult TEXT, isrecord TEXT, recordpath TEXT,
-    remark TEXT, aidialogresult TEXT, localnumber TEXT, hmdtype TEXT, recordcheckupload TEXT, recordchecktaskid TEXT
+    remark TEXT, aidialogresult TEXT, localnumber TEXT, hmdtype TEXT, recordcheckupload TEXT, recordchecktaskid TEXT,
+    userid INTEGER
 );
 CREATE TABLE IF NOT EXISTS calllogdetail (
     id INTEGER PRIMARY KEY AUTOINCREMENT, ccid TEXT, datetime TEXT, talktime INTEGER
@@ -135,6 +137,8 @@ CREATE TABLE IF NOT EXISTS phonecolumns (
 CREATE TABLE IF NOT EXISTS contactsgroup (
     id INTEGER PRIMARY KEY AUTOINCREMENT, name TEXT
 );
+-- Group 1 'all': contacts with groupid 0 or none count as group 1, and the contacts screen selects it first.
+INSERT INTO contactsgroup (id, name) SELECT 1, 'all' WHERE NOT EXISTS (SELECT 1 FROM contactsgroup);
 CREATE TABLE IF NOT EXISTS contactscolumnorder (
     id INTEGER PRIMARY KEY, columns TEXT
 );

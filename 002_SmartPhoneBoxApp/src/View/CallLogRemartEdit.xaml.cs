@@ -28,6 +28,11 @@ namespace SmartPhoneBoxApp.View
             InitializeComponent();
             txtPhone.Text = phone;
             txtRemark.Text = remark;
+            LoadTemplate();
+        }
+
+        private void LoadTemplate()
+        {
             try
             {
                 // 备注模板只存在本地库
@@ -48,6 +53,12 @@ namespace SmartPhoneBoxApp.View
                 txtRemark.Text = txtRemark.Text + value + " ";
                 cmbTemplate.SelectedItem = null;
             }
+        }
+
+        private void TemplateButton_Click(object sender, RoutedEventArgs e)
+        {
+            new CallRemarkTempLate() { Owner = this }.ShowDialog();
+            LoadTemplate();
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)

@@ -124,6 +124,7 @@ namespace SmartPhoneBoxApp.ViewModel
             Task.Factory.StartNew(() =>
             {
                 Global.InitRecognSign();
+                Global.InitRecognSignDetail();
                 RecognSignList = Global.RecognSignList;
             });
         }
