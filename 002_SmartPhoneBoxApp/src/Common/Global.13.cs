@@ -266,6 +266,8 @@ namespace SmartPhoneBoxApp.Common
                     PCCode = CommonExcute.GetCpuCode() + CommonExcute.GetDiskCode();
                 }
                 PCName = Environment.MachineName;
+                //按机器码查看问题反馈是否有回复
+                CommonExcute.CheckReplay();
                 InitGlobalDBList();
                 InitUpdateInfoDevice();
                 InitSIMCBBinding();

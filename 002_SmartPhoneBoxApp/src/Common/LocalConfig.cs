@@ -141,6 +141,7 @@ namespace SmartPhoneBoxApp.Common
                 this.PhoneMessageFileName = config.PhoneMessageFileName;
                 this.PhoneMessageTime = config.PhoneMessageTime;
                 restartresetaiandautopush = config.restartresetaiandautopush;
+                recorderrorreconnectdevice = config.recorderrorreconnectdevice;
             }
             catch (Exception ex)
             {

@@ -44,7 +44,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
-                if (ConfigInfo != null && Config.UpdateConfigSet(ConfigInfo))
+                if (ConfigInfo != null && Config.UpdateConfigSet(new LocalConfig(ConfigInfo)))
                 {
                     DialogWindow.ShowMessage(CommonExcute.GetStringByName("baocunchenggong"), CommonExcute.GetStringByName("tishi"));
                 }

@@ -3,14 +3,13 @@ using GalaSoft.MvvmLight.Command;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.View;
 using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 
 namespace SmartPhoneBoxApp.ViewModel
 {
     /// <summary>
-    /// 帮助: shows the program version and opens the problem report window.
+    /// 帮助: opens the problem report window (the view shows Global.SoftwareVersion).
     /// </summary>
     public class HelpPageViewModel : ViewModelBase
     {
@@ -20,11 +19,6 @@ namespace SmartPhoneBoxApp.ViewModel
         }
 
         public ICommand CommandSendProblem { get; set; }
-
-        public string SoftwareVersion
-        {
-            get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
-        }
 
         /// <summary>
         /// 问题反馈
