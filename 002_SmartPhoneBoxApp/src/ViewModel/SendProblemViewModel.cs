@@ -280,7 +280,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     setting.AppendLine($"\t端口：{sysConfig.Point}");
                     setting.AppendLine($"系统");
                     setting.AppendLine($"\t版本：{(Global.ProgramType == ProgramType.SingleVersion ? "单机版" : "网络版")} {Global.SoftwareVersion}");
-                    setting.AppendLine($"\t语言：{(Global.Language == SoftwareLanguage.Chinese ? "中文" : "英文")}");
+                    setting.AppendLine($"\t语言：{(Global.Language == LanguageType.CN ? "中文" : "英文")}");
                     setting.AppendLine($"声卡");
                     setting.AppendLine($"\tUsetSB扬声器(空闲)：{sysConfig.USBSpeaker}");
                     setting.AppendLine($"\tUsetSB扬声器(通话中)：{sysConfig.USBSpeakerTalking}");
