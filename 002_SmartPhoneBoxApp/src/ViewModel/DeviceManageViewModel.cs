@@ -2569,9 +2569,9 @@ namespace SmartPhoneBoxApp.ViewModel
                     bool versionBool = false;
                     lock (RealTimeState.SDKLock)
                     {
-                        CommonExcute.GetStringByName("Send GetDLLVersion");
+                        CommonExcute.WriteLog("Send GetDLLVersion");
                         versionBool = SmartPhoneBoxSDK.GetDLLVersion(ref version);
-                        CommonExcute.GetStringByName("Return GetDLLVersion " + versionBool);
+                        CommonExcute.WriteLog("Return GetDLLVersion " + versionBool);
                     }
                     DLLVersion_t version_t = new DLLVersion_t();
                     if (versionBool)
