@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
@@ -252,13 +251,6 @@ namespace SmartPhoneBoxApp.Common
             {
                 using (ZipFile zip = ZipFile.Read(zipFile))
                 {
-                    string baseDir = Path.GetFullPath(targetPath).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
-                    // 条目不能解压到目标目录之外
-                    if (zip.Entries.Any(t => !Path.GetFullPath(Path.Combine(baseDir, t.FileName)).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase)))
-                    {
-                        WriteLog($"ExtractZIP [{zipFile}] 条目路径无效");
-                        return false;
-                    }
                     zip.ExtractAll(targetPath, ExtractExistingFileAction.OverwriteSilently);
                 }
                 return true;

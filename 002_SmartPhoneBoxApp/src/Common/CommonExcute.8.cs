@@ -62,14 +62,12 @@ namespace SmartPhoneBoxApp.Common
         {
             try
             {
+                // 在界面线程调用，同其他关闭设备处不取 SDKLock
                 foreach (DeviceInfo item in Global.DeviceList.Where(t => !IsWsDevice(t)).ToList())
                 {
-                    lock (RealTimeState.SDKLock)
-                    {
-                        WriteLog($"Send CloseDevice_Multi({item.deviceName})");
-                        SmartPhoneBoxSDK.CloseDevice_Multi(item.deviceName);
-                        WriteLog("Return CloseDevice_Multi");
-                    }
+                    WriteLog($"Send CloseDevice_Multi({item.deviceName})");
+                    SmartPhoneBoxSDK.CloseDevice_Multi(item.deviceName);
+                    WriteLog("Return CloseDevice_Multi");
                 }
             }
             catch (Exception ex)
@@ -240,7 +238,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     message = $"{GetStringByName("dangqianxushangyunjinzhishiyongshebei")} {deviceInfo.deviceName}";
                 }
-                else if (!CheckDeviceActivation(deviceInfo))
+                else if (!CheckDeviceActivation())
                 {
                     message = $"[{deviceInfo.deviceName}] {GetStringByName("weijihuo")}";
                 }
@@ -270,33 +268,18 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
-        /// 本机（PCCode、PCName）在 deviceactivationinfo 中有记录；没有时先记录，仍查不到则为未激活
+        /// 本机（PCCode、PCName）在 deviceactivationinfo 中有记录，没有则为未激活
         /// </summary>
-        private static bool CheckDeviceActivation(DeviceInfo deviceInfo)
+        private static bool CheckDeviceActivation()
         {
-            if (isActivationFound)
-            {
-                return true;
-            }
-            if (StringListIsNull(Global.PCCode, Global.PCName))
-            {
-                return false;
-            }
-            Func<bool> find = () =>
+            if (!isActivationFound && !StringListIsNull(Global.PCCode, Global.PCName))
             {
                 lock (RealTimeState.AppEntityLock)
                 {
-                    return App.entityCommon.GetList<DeviceActivationInfo>().Any(t => t.PCCode == Global.PCCode && t.PCName == Global.PCName);
+                    isActivationFound = App.entityCommon.GetList<DeviceActivationInfo>().Any(t => t.PCCode == Global.PCCode && t.PCName == Global.PCName);
                 }
-            };
-            if (!find())
-            {
-                UpdateDeviceActivationInfo(deviceInfo.deviceName);
-                isActivationFound = find();
-                return isActivationFound;
             }
-            isActivationFound = true;
-            return true;
+            return isActivationFound;
         }
 
         /// <summary>
@@ -566,7 +549,7 @@ namespace SmartPhoneBoxApp.Common
         #region 语音识别账号
 
         /// <summary>
-        /// 语音识别账号；没有该账号返回 null，查询失败返回 ID 为 0 的空账号
+        /// 语音识别账号；没有该账号返回 ID 为 0 的空账号，查询失败返回 null
         /// </summary>
         public static AliyunAccountManagement GetALiYunAccountByUserName(string userName)
         {
@@ -574,13 +557,13 @@ namespace SmartPhoneBoxApp.Common
             {
                 lock (RealTimeState.AppEntityLock)
                 {
-                    return App.entityCommon.GetList<AliyunAccountManagement>().FirstOrDefault(t => t.UserName == userName);
+                    return App.entityCommon.GetList<AliyunAccountManagement>().FirstOrDefault(t => t.UserName == userName) ?? new AliyunAccountManagement();
                 }
             }
             catch (Exception ex)
             {
                 WriteException(ex);
-                return new AliyunAccountManagement();
+                return null;
             }
         }
 

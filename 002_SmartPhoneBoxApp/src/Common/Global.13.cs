@@ -375,8 +375,8 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
-        /// 按名称播放话术动作的音频。之后：isHangup挂机，isTransfer转人工，isGoTo按动作的GoTo跳转，
-        /// isTimeOutCheck重新开始该动作的超时等待；isWait先按AI设置等待
+        /// 按名称播放话术动作的音频。之后：isGoTo按动作的GoTo跳转，否则isTimeOutCheck重新开始该动作的超时等待。
+        /// 调用处的 isWait、isHangup、isTransfer 都是 false
         /// </summary>
         private static void PlaySpeechRegcognActionAudio(DeviceInfo excuteDeviceInfo, string actionName, bool isWait, bool isTimeOutCheck, bool isHangup, bool isTransfer, bool isGoTo)
         {
@@ -389,10 +389,6 @@ namespace SmartPhoneBoxApp.Common
                     return;
                 }
                 StopTimeOutCheck(excuteDeviceInfo);
-                if (isWait && int.TryParse(AISetStateInfo.ActionWaitTime, out int wait) && wait > 0)
-                {
-                    System.Threading.Thread.Sleep(wait * 1000);
-                }
                 excuteDeviceInfo.CurrActionName = actionModel.name;
                 int duration = 0;
                 if (!string.IsNullOrWhiteSpace(actionModel.audiofile))
@@ -411,15 +407,6 @@ namespace SmartPhoneBoxApp.Common
                 if (excuteDeviceInfo.CurrActionName != actionModel.name)
                 {
                     return;
-                }
-                if (isHangup)
-                {
-                    CommonExcute.CommHangUp(excuteDeviceInfo);
-                    return;
-                }
-                if (isTransfer)
-                {
-                    TransferArtificial(excuteDeviceInfo);
                 }
                 if (isGoTo && !string.IsNullOrWhiteSpace(actionModel.GoTo))
                 {

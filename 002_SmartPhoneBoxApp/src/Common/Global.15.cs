@@ -572,7 +572,6 @@ namespace SmartPhoneBoxApp.Common
                     notice.viewModel.AnswerEnable = !device.IsPhoneOut && device.deviceWorkState == DeivceWorkState.INCOMING;
                     notice.viewModel.TransferState = string.Empty;
                     notice.Show();
-                    CommonExcute.PhoneNoticePositionLoad();
                 });
             }
         }
@@ -630,8 +629,6 @@ namespace SmartPhoneBoxApp.Common
                     client?.CloseAsync();
                     client = new WebSocket(url);
                     client.OnMessage += (s, a) => CommonExcute.WriteLog($"TaskWebSocket Receive: {a.Data}");
-                    client.OnOpen += (s, a) => NotifyStaticPropertyChanged(nameof(OtherWebsocketDeviceEnable));
-                    client.OnClose += (s, a) => NotifyStaticPropertyChanged(nameof(OtherWebsocketDeviceEnable));
                     CommonExcute.WriteLog($"TaskWebSocket 连接 [{url}]");
                     client.Connect();
                 }

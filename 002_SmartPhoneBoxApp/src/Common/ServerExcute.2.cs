@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Windows;
 
 namespace SmartPhoneBoxApp.Common
 {
@@ -81,7 +80,7 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
-        /// 关闭设备并从设备列表移除
+        /// 关闭设备（接口关闭，断开时不记录断开前状态）；断开回调把设备移出设备列表
         /// </summary>
         internal static void CloseDevice(WebSocketEcho clientApp, ClientResult clientResult)
         {
@@ -90,6 +89,7 @@ namespace SmartPhoneBoxApp.Common
             {
                 return;
             }
+            deviceInfo.IsAPICloseConnect = true;
             if (!CommonExcute.IsWsDevice(deviceInfo))
             {
                 lock (RealTimeState.SDKLock)
@@ -99,8 +99,10 @@ namespace SmartPhoneBoxApp.Common
                     CommonExcute.WriteLog("Return CloseDevice_Multi");
                 }
             }
-            Application.Current.Dispatcher.Invoke(() => Global.DeviceList.Remove(deviceInfo));
-            Global.DeviceList = Global.DeviceList;
+            else
+            {
+                Global.WsMT7688?.Close();
+            }
             Reply(clientApp, clientResult, true);
         }
 

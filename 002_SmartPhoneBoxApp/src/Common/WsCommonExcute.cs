@@ -32,14 +32,19 @@ namespace SmartPhoneBoxApp.Common
                 }
                 string cid = Interlocked.Increment(ref cidIndex).ToString();
                 JObject args = arguments == null ? new JObject() : JObject.FromObject(arguments);
-                args["devicename"] = Global.DeviceInfo?.deviceName;
+                args["devicename"] = Global.DeviceList.FirstOrDefault(t => CommonExcute.IsWsDevice(t))?.deviceName;
                 string msg = CommonExcute.ObjectToString(new { command, cid, arguments = args });
                 CommonExcute.WebWriteLog($"Send {(msg.Length > 500 ? msg.Substring(0, 500) + "..." : msg)}");
                 ws.Send(msg);
                 for (int i = 0; i < timeoutSeconds * 10; i++)
                 {
-                    // 列表由接收线程追加，这里只读快照
-                    ServerResult result = Global.WsResultList.ToArray().FirstOrDefault(t => t != null && t.type == ReturnType.CommandResponse.ToString() && Data(t)?["cid"]?.ToString() == cid);
+                    // 列表由接收线程在锁内追加，应答取出后移除
+                    ServerResult result;
+                    lock (Global.WsResultList)
+                    {
+                        result = Global.WsResultList.FirstOrDefault(t => t != null && t.type == ReturnType.CommandResponse.ToString() && Data(t)?["cid"]?.ToString() == cid);
+                        Global.WsResultList.Remove(result);
+                    }
                     if (result != null)
                     {
                         CommonExcute.WebWriteLog($"Return {command} state=[{State(result)}] message=[{result.message}]");

@@ -2,7 +2,8 @@
 -- Config.CheckSQLiteDB: missing tables are created and, in an older file, missing columns are added
 -- from the definitions below. One statement per ';'; a column definition holds no ',' or ';'.
 
--- Settings: one row, one column per LocalConfig property (lower case), values kept as text, bools as 'true'/'false'.
+-- Settings: one row, one column per LocalConfig property (lower case), values kept as text, bools as 'true'/'false';
+-- mt7688url (ws://host:port of the WiFi box, read by Global.OpenDeviceMT7688) is set here directly.
 CREATE TABLE IF NOT EXISTS config (
     ip TEXT, point TEXT, websocketenable TEXT, logpath TEXT, recordpath TEXT, logenable TEXT, speechrecognenable TEXT,
     appkey TEXT, token TEXT, incallnoticeenable TEXT, outcallnoticeenable TEXT, silence TEXT, recogncallfront TEXT,

@@ -22,15 +22,6 @@ namespace SmartPhoneBoxApp.View
             InitializeComponent();
         }
 
-        /// <param name="deviceList">已勾选的设备名，逗号分隔</param>
-        public SelectDeviceView(string deviceList) : this()
-        {
-            SelecteDeviceViewModel viewModel = ViewModelLocator.SelecteDeviceVM;
-            viewModel._view = this;
-            viewModel.Init(deviceList);
-            this.DataContext = viewModel;
-        }
-
         private void DataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             (this.DataContext as SelecteDeviceViewModel)?.Edit();

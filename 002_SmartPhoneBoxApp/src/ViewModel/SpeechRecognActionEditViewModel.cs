@@ -49,11 +49,6 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
-                if (string.IsNullOrWhiteSpace(Action.name))
-                {
-                    DialogWindow.ShowMessage(CommonExcute.GetStringByName("dongzuomingchengbunengweikong"), CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
-                    return;
-                }
                 if (ActionNameList.Contains(Action.name))
                 {
                     DialogWindow.ShowMessage(CommonExcute.GetStringByName("yicunzai"), CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
@@ -86,7 +81,6 @@ namespace SmartPhoneBoxApp.ViewModel
                 if (openFileDialog.ShowDialog() == true)
                 {
                     string name = Path.GetFileNameWithoutExtension(openFileDialog.SafeFileName);
-                    Directory.CreateDirectory("SpeechRecognAction");
                     File.Copy(openFileDialog.FileName, $"SpeechRecognAction\\{name}", true);
                     Action = new SpeechRegcognAction(Action) { audiofile = name };
                 }
