@@ -277,7 +277,7 @@ namespace SmartPhoneBoxApp.Common
                     SpeechRecognStart(excuteDeviceInfo);
                     SpeechRegcognAction mainAction = CurrSpeechRegcognActionList.FirstOrDefault(t => t.ismainaction && (excuteDeviceInfo.IsPhoneOut ? t.iscallout : t.iscallin))
                         ?? CurrSpeechRegcognActionList.FirstOrDefault(t => t.ismainaction);
-                    if (excuteDeviceInfo.AIRunEnable && mainAction != null)
+                    if (AISetStateInfo.AIEnable && excuteDeviceInfo.AIRunEnable && mainAction != null)
                     {
                         excuteDeviceInfo.MainActionName = mainAction.name;
                         PlaySpeechRegcognActionAudio(excuteDeviceInfo, mainAction.name, false, true, false, false, true);
