@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace SmartPhoneBoxApp.Common
 {
     /// <summary>
@@ -67,10 +65,5 @@ namespace SmartPhoneBoxApp.Common
         /// 数据库没有 应用商店版本根本就不能显示和设置
         /// </summary>
         public string ActionWaitTime { get; set; }
-
-        /// <summary>
-        /// 主流程动作，在 Global.CurrSpeechRegcognActionList 赋值时填入
-        /// </summary>
-        public List<MainActionModel> MainAction { get; set; } = new List<MainActionModel>();
     }
 }

@@ -120,7 +120,7 @@ namespace SmartPhoneBoxApp.Common
         public static List<SpeechRegcognAction> HsbSpeechRegcognActionList { get; set; } = new List<SpeechRegcognAction>();
 
         /// <summary>
-        /// 当前使用的动作列表(自定义或话术包)；其中的主流程动作记入 AISetStateInfo.MainAction
+        /// 当前使用的动作列表(自定义或话术包)；其中的主流程动作记入 MainActionList
         /// </summary>
         public static List<SpeechRegcognAction> CurrSpeechRegcognActionList
         {
@@ -128,10 +128,15 @@ namespace SmartPhoneBoxApp.Common
             set
             {
                 currSpeechRegcognActionList = value;
-                AISetStateInfo.MainAction = value.Where(t => t.ismainaction).Select(t => new MainActionModel { maname = t.name }).ToList();
+                MainActionList = value.Where(t => t.ismainaction).Select(t => new MainActionModel { maname = t.name }).ToList();
             }
         }
         private static List<SpeechRegcognAction> currSpeechRegcognActionList = new List<SpeechRegcognAction>();
+
+        /// <summary>
+        /// 当前动作列表的主流程动作，在 CurrSpeechRegcognActionList 赋值时填入(不随设置缓存重新加载而清空)
+        /// </summary>
+        public static List<MainActionModel> MainActionList { get; set; } = new List<MainActionModel>();
 
         public static List<ActionMaxCountModel> HsbActionMaxCountList { get; set; } = new List<ActionMaxCountModel>();
         public static List<ActionMaxCountModel> CurrActionMaxCountList { get; set; } = new List<ActionMaxCountModel>();

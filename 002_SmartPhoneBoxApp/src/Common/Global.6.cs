@@ -313,7 +313,7 @@ namespace SmartPhoneBoxApp.Common
                                                         currDeviceInfo.CurrActionName = currDeviceInfo.MainActionName;
                                                         System.Threading.Tasks.Task.Factory.StartNew(() =>
                                                         {
-                                                            var cmAction = AISetStateInfo.MainAction.FirstOrDefault(t => t.maname == currDeviceInfo.MainActionName);
+                                                            var cmAction = MainActionList.FirstOrDefault(t => t.maname == currDeviceInfo.MainActionName);
                                                             PlaySpeechRegcognActionAudio(currDeviceInfo, cmAction.maname, false, true, false, false, false);
                                                         });
                                                         return;
