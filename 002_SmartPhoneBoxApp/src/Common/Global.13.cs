@@ -326,7 +326,7 @@ namespace SmartPhoneBoxApp.Common
                     foreach (FileInfo file in source.GetFiles())
                     {
                         FileInfo copy = new FileInfo(Path.Combine(target, file.Name));
-                        if (!copy.Exists || copy.LastWriteTime < file.LastWriteTime)
+                        if (!copy.Exists || copy.LastWriteTime != file.LastWriteTime || copy.Length != file.Length)
                         {
                             file.CopyTo(copy.FullName, true);
                         }
