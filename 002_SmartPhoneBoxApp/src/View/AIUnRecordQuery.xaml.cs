@@ -14,6 +14,11 @@ namespace SmartPhoneBoxApp.View
             InitializeComponent();
         }
 
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as AIUnRecordQueryViewModel).CommandSearch.Execute(null);
+        }
+
         private void DataGrid_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             (this.DataContext as AIUnRecordQueryViewModel).ShowUnRecordMsgDial();
