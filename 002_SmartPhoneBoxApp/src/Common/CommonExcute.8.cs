@@ -402,6 +402,8 @@ namespace SmartPhoneBoxApp.Common
                 bool usePassword = isCloudManage && cloudManage.DevicePasswordEnable && !string.IsNullOrWhiteSpace(cloudManage.DHBSIMPIN);
                 WriteLog($"[{deviceInfo.deviceName}] 拨号 [{number}] auto=[{isAutoCall}] poll=[{autoPollEnable}] hmdtype=[{hmdType}]");
                 deviceInfo.OutNumber = number;
+                // 该设备的拨号前缀（dialfirst 表，同名多行时取最后一行；启动时尚未载入则不加）加在拨出的号码前
+                number = Global.DialFirstList?.LastOrDefault(t => t.devicename == deviceInfo.deviceName)?.first + number;
                 for (int i = 0; i < 3; i++)
                 {
                     timeCount++;

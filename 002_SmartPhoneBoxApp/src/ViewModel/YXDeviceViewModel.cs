@@ -23,6 +23,7 @@ namespace SmartPhoneBoxApp.ViewModel
             CommandHmdManage = new RelayCommand(HmdManageExcute);
             CommandSave = new RelayCommand(Save);
             CommandSelectPhoneMessageFile = new RelayCommand(SelectPhoneMessageFile);
+            CommandDialFirst = new RelayCommand(DialFirstExcute);
         }
 
         public ICommand CommandHmdManage { get; set; }
@@ -30,6 +31,34 @@ namespace SmartPhoneBoxApp.ViewModel
         public ICommand CommandSave { get; set; }
 
         public ICommand CommandSelectPhoneMessageFile { get; set; }
+
+        public ICommand CommandDialFirst { get; set; }
+
+        /// <summary>
+        /// 上次勾选的设备，逗号分隔
+        /// </summary>
+        private string dialFirstDeviceList = string.Empty;
+
+        /// <summary>
+        /// 各设备的拨号前缀（dialfirst 表），由 SelectDeviceView 编辑
+        /// </summary>
+        private void DialFirstExcute()
+        {
+            try
+            {
+                SelecteDeviceViewModel selecteDeviceVM = ViewModelLocator.SelecteDeviceVM;
+                selecteDeviceVM._view = new SelectDeviceView { DataContext = selecteDeviceVM, Owner = Application.Current.MainWindow };
+                selecteDeviceVM.Init(dialFirstDeviceList);
+                if (selecteDeviceVM._view.ShowDialog() == true)
+                {
+                    dialFirstDeviceList = selecteDeviceVM._view.content;
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
+        }
 
         private void SelectPhoneMessageFile()
         {
