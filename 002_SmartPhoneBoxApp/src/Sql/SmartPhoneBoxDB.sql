@@ -2,6 +2,8 @@
 -- App.entityCommon / App.newEntityCommon. One table per Common/MySqlModel class, then the tables that
 -- the plain SQL sent through those connections names. Create the database with CHARACTER SET utf8mb4:
 -- the app rebuilds contactsinfo itself (ContactsColumnEditViewModel) without naming a charset.
+-- The SQL of the app spells some tables in upper/mixed case (USER, DataPrivilege): on Linux the server
+-- needs lower_case_table_names=1 for those queries.
 -- Dates the code writes as text ('yyyy-MM-dd HH:mm:ss') and compares as text stay VARCHAR.
 
 CREATE TABLE IF NOT EXISTS `aliyunaccountmanagement` (

@@ -616,7 +616,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 // rows Query returns; calllog can give several rows per number, so it groups by
                 // temp.id to count each number once, and the calllog filter is applied only after
                 // grouping, as in Query.
-                string sql = $"SELECT cn.*,cl.talktime,cl.airesult FROM callnumber cn LEFT JOIN user u ON u.id = cn.userid LEFT JOIN contactsinfo ci ON ci.phone = cn.number LEFT JOIN calllog AS cl ON cl.userid = cn.userid AND cl.number = cn.number  {(string.IsNullOrWhiteSpace(whereStr) ? "" : " where " + whereStr)}";
+                string sql = $"SELECT cn.*,cl.talktime,cl.airesult FROM callnumber cn LEFT JOIN USER u ON u.id = cn.userid LEFT JOIN contactsinfo ci ON ci.phone = cn.number LEFT JOIN calllog AS cl ON cl.userid = cn.userid AND cl.number = cn.number  {(string.IsNullOrWhiteSpace(whereStr) ? "" : " where " + whereStr)}";
                 sql = $"select count(*) from (select * from ({sql} order by cl.answertime desc) as temp group by temp.id) as count {(string.IsNullOrWhiteSpace(calllogWhereStr) ? "" : " where " + calllogWhereStr)}";
                 int count = Convert.ToInt32(Global.LanDBCommon.GetDataTable(sql).Rows[0][0]);
                 DataCount = count;
@@ -645,7 +645,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
         {
             try
             {
-                string sql = $"SELECT cn.*,u.username,ci.name,cl.talktime,cl.airesult FROM callnumber cn LEFT JOIN user u ON u.id = cn.userid LEFT JOIN contactsinfo ci ON ci.phone = cn.number LEFT JOIN calllog AS cl ON cl.userid = cn.userid AND cl.number = cn.number {(string.IsNullOrWhiteSpace(whereStr) ? "" : " where " + whereStr)} order by cl.answertime desc  ";
+                string sql = $"SELECT cn.*,u.username,ci.name,cl.talktime,cl.airesult FROM callnumber cn LEFT JOIN USER u ON u.id = cn.userid LEFT JOIN contactsinfo ci ON ci.phone = cn.number LEFT JOIN calllog AS cl ON cl.userid = cn.userid AND cl.number = cn.number {(string.IsNullOrWhiteSpace(whereStr) ? "" : " where " + whereStr)} order by cl.answertime desc  ";
                 // The inner query orders by answertime descending before grouping by id, so each
                 // number is meant to keep the talktime and airesult of its latest answered call;
                 // the calllog filters then apply to that one row. limit takes an offset and a

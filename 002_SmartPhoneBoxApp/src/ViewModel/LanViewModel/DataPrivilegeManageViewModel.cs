@@ -50,7 +50,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 // own row.
                 if (Global.IsGroupAdmin)
                 {
-                    DataPrivilegeS = Global.LanDBCommon.GetListBySQL<DataPrivilege>(string.Format("SELECT d.* FROM dataprivilege d LEFT JOIN user u ON u.id = d.userid where u.groupid = {0} and u.id <> {1}", Global.LoginUser.GroupID, Global.LoginUser.ID), "");
+                    DataPrivilegeS = Global.LanDBCommon.GetListBySQL<DataPrivilege>(string.Format("SELECT d.* FROM DataPrivilege d LEFT JOIN USER u ON u.id = d.userid where u.groupid = {0} and u.id <> {1}", Global.LoginUser.GroupID, Global.LoginUser.ID), "");
                 }
                 else
                 {

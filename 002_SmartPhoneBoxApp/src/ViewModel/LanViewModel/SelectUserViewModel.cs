@@ -181,21 +181,21 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 {
                     // Admin accounts are never offered, and a user with no privilege row is left
                     // out by the join.
-                    string sql = "SELECT u.id,u.username,u.groupid FROM user u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE ";
+                    string sql = "SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE ";
                     if (notID != -1)
                     {
                         if (Global.IsGroupAdmin)
                         {
-                            sql = $"SELECT u.id,u.username,u.groupid FROM user u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID} and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID}";
+                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID} and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID}";
                         }
                         else
                         {
-                            sql = $"SELECT u.id,u.username,u.groupid FROM user u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID}";
+                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID}";
                         }
                     }
                     else if (Global.IsGroupAdmin)
                     {
-                        sql = $"SELECT u.id,u.username,u.groupid FROM user u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID} ";
+                        sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID} ";
                     }
                     // Adds the base-permission filter for non-admins. Global.UserMember is
                     // inserted as a raw SQL condition.
