@@ -17,7 +17,7 @@ namespace SmartPhoneBoxApp.View.LanView
         public string SelectedUser { get; set; }
 
         /// <param name="checkUser">已选用户ID，逗号分隔</param>
-        /// <param name="notID">不包含的权限ID，-1 不排除</param>
+        /// <param name="notID">不包含的用户ID，-1 不排除</param>
         /// <param name="isFP">是否基础权限过滤</param>
         /// <param name="isShowPublic">是否显示公海池</param>
         public SelectUser(string checkUser, int notID, bool isFP, bool isShowPublic)

@@ -365,7 +365,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
         public DateTime EndTime
         {
             get { return endTime; }
-            set { endTime = value; RaisePropertyChanged("StartTime"); }
+            set { endTime = value; RaisePropertyChanged("EndTime"); }
         }
         public bool StartTimeEnable
         {

@@ -64,7 +64,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 foreach (var DataPrivilege in DataPrivilegeS)
                 {
                     var privilage = privilegeList.FirstOrDefault(t => t.UserID == DataPrivilege.UserID);
-                    if(!privilage.IsAdmin)
+                    if(privilage?.IsAdmin != true)
                     {
                         DataPrivilegeState DataPrivilegeState = new DataPrivilegeState();
                         DataPrivilegeState.ID = DataPrivilege.ID;
@@ -117,7 +117,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
             {
                 if (SelectedDataPrivilege != null)
                 {
-                    selectUserForm = new SelectUser(SelectedDataPrivilege.Member, SelectedDataPrivilege.ID, false, false);
+                    selectUserForm = new SelectUser(SelectedDataPrivilege.Member, SelectedDataPrivilege.UserID, false, false);
                     selectUserForm.Owner = System.Windows.Application.Current.MainWindow;
                     if (selectUserForm.ShowDialog().GetValueOrDefault())
                     {

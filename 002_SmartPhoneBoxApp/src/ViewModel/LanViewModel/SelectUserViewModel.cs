@@ -28,8 +28,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
         /// </summary>
         public List<string> CheckUserList;//已选择人员列表
         /// <summary>
-        /// -1 disables this exclusion; any other value is compared against the privilege id, not
-        /// the user id.
+        /// -1 disables this exclusion; any other value is a user id left out of the list.
         /// </summary>
         public int notID;//不包含某项ID
         public bool isFP;//是否基础权限过滤
@@ -186,11 +185,11 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                     {
                         if (Global.IsGroupAdmin)
                         {
-                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID} and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID}";
+                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and u.id <> {notID} and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID}";
                         }
                         else
                         {
-                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and p.id <> {notID}";
+                            sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and u.id <> {notID}";
                         }
                     }
                     else if (Global.IsGroupAdmin)
@@ -198,10 +197,10 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                         sql = $"SELECT u.id,u.username,u.groupid FROM USER u JOIN privilege p ON u.id = p.userid WHERE p.isadmin = FALSE and u.groupid = {Global.LoginUser.GroupID} and u.id <> {Global.LoginUser.ID} ";
                     }
                     // Adds the base-permission filter for non-admins. Global.UserMember is
-                    // inserted as a raw SQL condition.
+                    // inserted as a raw SQL condition; with no members no user is offered.
                     if (isFP && !Global.IsAdmin)
                     {
-                        sql += $" and ({Global.UserMember})";
+                        sql += string.IsNullOrWhiteSpace(Global.UserMember) ? " and FALSE" : $" and ({Global.UserMember})";
                     }
                     var dt = Global.LanDBCommon.GetDataTable(sql);
                     var group = Global.LanDBCommon.GetList<UserGroup>("", "");
