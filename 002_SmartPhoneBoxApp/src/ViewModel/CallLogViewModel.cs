@@ -1,18 +1,25 @@
 using GalaSoft.MvvmLight.Command;
+using Microsoft.Win32;
 using SmartPhoneBoxApp.Common;
 using SmartPhoneBoxApp.Infrastructure;
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
+using WpfUIKit.Controls;
+using ZENVIVEL.Data.DefineAttribute;
 
 namespace SmartPhoneBoxApp.ViewModel
 {
     /// <summary>
     /// 通话详情 page: every call, newest first, page by page. The list, its row mapping and the
     /// record commands (play, stop, remark, export, to text, AI answer) are CallDetailsViewModel's;
-    /// only the query differs. In LAN mode a user who is not admin sees the calls of his own id and
-    /// of Global.UserMember, as in the other call lists.
+    /// only the query differs. In LAN mode a user who may not look at all calls sees the calls of his
+    /// own id and of Global.UserMember, as in the other call lists. Export writes the list to Excel;
+    /// delete removes the ticked calls, or the selected one when none is ticked.
     /// </summary>
     public class CallLogViewModel : CallDetailsViewModel, INavigate
     {
@@ -26,11 +33,21 @@ namespace SmartPhoneBoxApp.ViewModel
             CommandSearch = new RelayCommand(Search);
             CommandUpPage = new RelayCommand(() => ShowPage(CurrPage - 1));
             CommandDownPage = new RelayCommand(() => ShowPage(CurrPage + 1));
+            CommandExportCall = new RelayCommand(ExportCall);
+            CommandDeleteCall = new RelayCommand(DeleteCall);
         }
 
         public ICommand CommandSearch { get; set; }
         public ICommand CommandUpPage { get; set; }
         public ICommand CommandDownPage { get; set; }
+        public ICommand CommandExportCall { get; set; }
+        public ICommand CommandDeleteCall { get; set; }
+
+        [Table(Name = "calllog")]
+        private class CallLogKey
+        {
+            [Column(PrimarkKey = true)] public int id { get; set; }
+        }
 
         private bool IsLanUser
         {
@@ -55,6 +72,71 @@ namespace SmartPhoneBoxApp.ViewModel
                 TotalPage = Math.Max(1, (DataCount + PageSize - 1) / PageSize);
                 CurrPage = 1;
                 InitCallLog();
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// 导出通话记录：列表的列写入 Excel
+        /// </summary>
+        private void ExportCall()
+        {
+            try
+            {
+                SaveFileDialog fileDialog = new SaveFileDialog();
+                fileDialog.Filter = $"{CommonExcute.GetStringByName("excelwenjian")}|*.xls";
+                fileDialog.DefaultExt = "xls";
+                if (CallLogList != null && fileDialog.ShowDialog() == true)
+                {
+                    DataTable dt = new DataTable();
+                    foreach (string key in new[] { "haoma", "xinming", "yonghu", "shebei", "leixing", "riqi", "tonghuashichang", "aijieguo", "beizhu" })
+                    {
+                        dt.Columns.Add(CommonExcute.GetStringByName(key));
+                    }
+                    foreach (CallLogRecord item in CallLogList)
+                    {
+                        dt.Rows.Add(item.displaynumber, item.name, item.username, item.devicename, item.type, item.answertime, item.talktime, item.airesult, item.remark);
+                    }
+                    CommonExcute.DataTableToExcel(dt, fileDialog.FileName);
+                    DialogWindow.ShowMessage(CommonExcute.GetStringByName("daochuwancheng"), CommonExcute.GetStringByName("tishi"));
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// 删除勾选的通话记录，未勾选时删除选中的一条
+        /// </summary>
+        private void DeleteCall()
+        {
+            try
+            {
+                var list = CallLogList?.Where(t => t.ischeck).ToList();
+                if (list == null || list.Count == 0)
+                {
+                    list = SelectedCallLog != null ? new List<CallLogRecord>() { SelectedCallLog } : null;
+                }
+                if (list != null && DialogWindow.ShowMessage(CommonExcute.GetStringByName("quedingshanchuxuanzhongjiluma"), CommonExcute.GetStringByName("tishi"), MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+                {
+                    foreach (CallLogRecord item in list)
+                    {
+                        if (Global.ProgramType == PType.LAN)
+                        {
+                            Global.LanDBCommon.Delete(new CallLogKey() { id = item.id });
+                        }
+                        else
+                        {
+                            SQLiteCommon.ExecuteSql("delete from calllog where id = @id", new SQLiteParameter("@id", item.id));
+                        }
+                    }
+                    Search();
+                }
             }
             catch (Exception ex)
             {
