@@ -251,7 +251,7 @@ namespace SmartPhoneBoxApp.Common
                     CommonExcute.WriteLog("Return SetAudioEnable_Channel_To_Headset_Multi " + ret);
                 }
             }
-            if ((excuteDeviceInfo.IsPhoneOut && ConfigInfo.OutCallRecord == true) || (!excuteDeviceInfo.IsPhoneOut && ConfigInfo.InCallRecord == true))
+            if ((excuteDeviceInfo.IsPhoneOut && ConfigInfo.OutCallRecord == true && IsCallOutRecord) || (!excuteDeviceInfo.IsPhoneOut && ConfigInfo.InCallRecord == true && IsCallInRecord))
             {
                 NewRecordStart(excuteDeviceInfo, excuteDeviceInfo.PhoneNumber, excuteDeviceInfo.IsPhoneOut);
             }

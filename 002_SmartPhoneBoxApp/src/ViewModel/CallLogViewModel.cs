@@ -51,7 +51,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
         private bool IsLanUser
         {
-            get { return Global.ProgramType == PType.LAN && !Global.IsAdmin; }
+            get { return Global.ProgramType == PType.LAN && !Global.IsLookAllCallLog; }
         }
 
         private string UserWhere(string column)

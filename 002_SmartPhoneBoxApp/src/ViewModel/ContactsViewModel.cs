@@ -1462,7 +1462,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 globalSQL = string.Empty;
                 globalSQL = Global.ProgramType == PType.LAN ? "from contactsinfo a left join user b on b.id = a.userid" : " from contactsinfo a";
                 string memberStr = string.Empty;
-                if (!Global.IsAdmin)
+                if (!Global.IsLookAllContacts)
                 {
                     memberStr = string.Format("(userid = {0} {1})", Global.LoginUser.ID, string.IsNullOrWhiteSpace(TempUserMember) ? "" : " or " + TempUserMember.Replace("userid", "a.userid"));
                 }

@@ -67,7 +67,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 try
                 {
                     refreshLocal = false;
-                    string userWhere = Global.ProgramType == PType.LAN && !Global.IsAdmin
+                    string userWhere = Global.ProgramType == PType.LAN && !Global.IsLookAllSMS
                         ? $"(userid = {Global.LoginUser.ID} {(string.IsNullOrWhiteSpace(Global.UserMember) ? "" : " or " + Global.UserMember)})" : "1 = 1";
                     string sql = $"select a.*,(select name from contactsinfo b where b.phone = a.phone limit 1) as contactsname,(select count(*) from smstable c where c.phone = a.phone and c.isread <> '1' and {userWhere}) as unread " +
                         $"from smstable a where a.id in (select max(id) from smstable where {userWhere} group by phone) order by a.datetime desc";
@@ -107,7 +107,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
-                if (SelectedSMS == null) return;
+                if (SelectedSMS == null || !Global.IsReadSMS) return;
                 SMSInterface form = Global.GetSMSModel(SelectedSMS.valuephone, -1, "");
                 form.Owner = Application.Current.MainWindow;
                 form.ShowDialog();
