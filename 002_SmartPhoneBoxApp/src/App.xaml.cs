@@ -60,6 +60,8 @@ namespace SmartPhoneBoxApp
             //数据库、图标等文件都按相对路径读取
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Directory.CreateDirectory("SpeechRecognAction");
+            Directory.CreateDirectory("EmalFile");
+            Directory.CreateDirectory("SoftwareAudio");
             //本地库在 我的文档\SmartPhoneBoxApp.db（自助修复的备份/还原也用这个位置），由 CheckSQLiteDB 连接
             Config.CheckSQLiteDB(false);
             entityCommon = CreateEntityCommon("EntityCommon");

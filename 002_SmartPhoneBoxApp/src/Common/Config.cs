@@ -161,6 +161,12 @@ namespace SmartPhoneBoxApp.Common
                     if (!onlyReload)
                     {
                         RunScript("SmartPhoneBoxApp.sql", sql => SQLiteCommon.ExecuteSql(sql), sql => SQLiteCommon.GetDataTableBySql(sql));
+                        //录音目录未设置时（首次启动）用 我的文档\SmartPhoneBoxRecord
+                        string recordPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "SmartPhoneBoxRecord");
+                        if (SQLiteCommon.ExecuteSql("update config set recordpath = @path where recordpath is null", Parameter("@path", recordPath)) > 0)
+                        {
+                            Directory.CreateDirectory(recordPath);
+                        }
                         foreach (string db in new[] { "PhoneZone", "ZoneAera", @"Hsb\AISetGenerate" })
                         {
                             if (db != @"Hsb\AISetGenerate" || File.Exists(db + ".db"))

@@ -31,8 +31,9 @@ CREATE TABLE IF NOT EXISTS config (
     mt7688url TEXT
 );
 -- The code only updates config and reads it back, so the row must exist. An empty hidemenuindex hides the
--- whole menu, so the row lists every non-system index of Config.MenuList.
-INSERT INTO config (hidemenuindex) SELECT '1,2,3,4,5,7,8,9,10,11,15' WHERE NOT EXISTS (SELECT 1 FROM config);
+-- whole menu, so the row lists every non-system index of Config.MenuList; systemnettype '0' leaves the
+-- device's network mode as it is, point is the WebSocket server's port (recordpath: Config.CheckSQLiteDB).
+INSERT INTO config (hidemenuindex, systemnettype, point) SELECT '1,2,3,4,5,7,8,9,10,11,15', '0', '8555' WHERE NOT EXISTS (SELECT 1 FROM config);
 
 -- LAN connection: one row, read as Rows[0]; type '0' = single PC.
 CREATE TABLE IF NOT EXISTS lanconfig (
@@ -144,7 +145,7 @@ CREATE TABLE IF NOT EXISTS contactscolumnorder (
     id INTEGER PRIMARY KEY, columns TEXT
 );
 CREATE TABLE IF NOT EXISTS callnumber (
-    id INTEGER PRIMARY KEY AUTOINCREMENT, number TEXT, iscall INTEGER, datetime TEXT, hmdtype INTEGER
+    id INTEGER PRIMARY KEY AUTOINCREMENT, number TEXT, iscall INTEGER, datetime TEXT, hmdtype TEXT
 );
 CREATE TABLE IF NOT EXISTS hmdmanage (
     id INTEGER PRIMARY KEY AUTOINCREMENT, phonenumber TEXT, type TEXT

@@ -74,7 +74,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     // -1, Substring throws, and the catch below only logs it.
                     PhoneMessageFileName = openFileDialog.SafeFileName.Substring(0,openFileDialog.SafeFileName.LastIndexOf('.'));
                     // The path is relative, so the copy lands in SoftwareAudio under the process's
-                    // current directory, which must already exist; overwrite is on, so picking a
+                    // current directory, which App creates at start; overwrite is on, so picking a
                     // file with the same base name replaces the earlier copy.
                     string destFileName = String.Format(@"{0}\{1}", "SoftwareAudio", PhoneMessageFileName);
                     System.IO.File.Copy(openFileDialog.FileName, destFileName, true);
