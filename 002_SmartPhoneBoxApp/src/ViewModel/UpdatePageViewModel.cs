@@ -77,6 +77,7 @@ namespace SmartPhoneBoxApp.ViewModel
             {
                 try
                 {
+                    Global.IsUpdateing = true;
                     string fileName = string.Empty;
                     // A package whose MD5 differs from the release row is not started.
                     if (ServerExcute.StartUpdate(downloadType, UpdateInfoModel, ref fileName)
@@ -98,6 +99,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 }
                 finally
                 {
+                    Global.IsUpdateing = false;
                     IsBusy = false;
                 }
             });
