@@ -232,10 +232,11 @@ namespace SmartPhoneBoxApp.ViewModel
                     string sSql = string.Empty;
 
                     // This is the base query for programs that are not LAN. Both bounds are
-                    // inclusive and compared as "yyyy-MM-dd HH:mm:ss" text. The descending order
-                    // means day groups below come out newest first, because GroupBy keeps
-                    // first-seen order.
-                    sSql = string.Format("select type,talktime,answertime from calllog where answertime >= '{0}' and answertime <= '{1}' order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+                    // inclusive and compared as "yyyy-MM-dd HH:mm:ss" text; the end bound is the
+                    // last second of the end day, which the date picker gives as 00:00. The
+                    // descending order means day groups below come out newest first, because
+                    // GroupBy keeps first-seen order.
+                    sSql = string.Format("select type,talktime,answertime from calllog where answertime >= '{0}' and answertime <= '{1}' order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd 23:59:59"));
                     List<TempCallReport> listTemp = new List<TempCallReport>();
                     DataTable dt = new DataTable();
                     if (Global.ProgramType == PType.LAN)
@@ -243,13 +244,13 @@ namespace SmartPhoneBoxApp.ViewModel
                         // The LAN query joins user to get the username and left joins the group,
                         // so a user without a group gives an empty groupname. Those rows end up in
                         // one shared group.
-                        sSql = string.Format("select type,talktime,answertime,username,ug.name as groupname from calllog join user b on userid = b.id left join usergroup ug on ug.id = b.groupid where answertime >= '{0}' and answertime <= '{1}' {2} order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd HH:mm:ss"),!string.IsNullOrWhiteSpace(funcUserString) ? " and " + funcUserString : "");
+                        sSql = string.Format("select type,talktime,answertime,username,ug.name as groupname from calllog join user b on userid = b.id left join usergroup ug on ug.id = b.groupid where answertime >= '{0}' and answertime <= '{1}' {2} order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd 23:59:59"),!string.IsNullOrWhiteSpace(funcUserString) ? " and " + funcUserString : "");
                         // A user who is not an admin sees only their own calls plus whatever
                         // Global.UserMember adds through the "or" clause. The group condition is
                         // then applied on top with "and".
                         if (!Global.IsAdmin)
                         {
-                            sSql = string.Format("select type,talktime,answertime,username,ug.name as groupname from calllog join user b on userid = b.id left join usergroup ug on ug.id = b.groupid where answertime >= '{0}' and answertime <= '{1}' and (userid = {2} {3}) {4} order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd HH:mm:ss"), Global.LoginUser.ID,!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "", !string.IsNullOrWhiteSpace(funcUserString) ? " and " + funcUserString : "");
+                            sSql = string.Format("select type,talktime,answertime,username,ug.name as groupname from calllog join user b on userid = b.id left join usergroup ug on ug.id = b.groupid where answertime >= '{0}' and answertime <= '{1}' and (userid = {2} {3}) {4} order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd 23:59:59"), Global.LoginUser.ID,!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "", !string.IsNullOrWhiteSpace(funcUserString) ? " and " + funcUserString : "");
                         }
                         // In a LAN program, the query always goes to the LAN database.
                         DataTable dataTable = Global.LanDBCommon.GetDataTable(sSql);
@@ -422,7 +423,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // no group condition. Admins keep the unrestricted base query.
                         if (!Global.IsAdmin)
                         {
-                            sSql = string.Format("select type,talktime,answertime from calllog where answertime >= '{0}' and answertime <= '{1}' and (userid = {2} {3}) order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd HH:mm:ss"), Global.LoginUser.ID, !string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "");
+                            sSql = string.Format("select type,talktime,answertime from calllog where answertime >= '{0}' and answertime <= '{1}' and (userid = {2} {3}) order by answertime desc", StartDateTime.ToString("yyyy-MM-dd HH:mm:ss"), EndDateTime.ToString("yyyy-MM-dd 23:59:59"), Global.LoginUser.ID, !string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "");
                         }
 
 
