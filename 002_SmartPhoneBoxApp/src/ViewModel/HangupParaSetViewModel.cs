@@ -8,6 +8,7 @@ using SmartPhoneBoxApp.View;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -97,12 +98,70 @@ namespace SmartPhoneBoxApp.ViewModel
             }
         }
 
+        /// <summary>
+        /// 导入：Excel 的 状态、关键字 两列（与导出相同），两列都有内容的行逐条新增
+        /// </summary>
         private void Import()
         {
+            try
+            {
+                OpenFileDialog fileDialog = new OpenFileDialog();
+                fileDialog.Filter = $"{CommonExcute.GetStringByName("excelwenjian")}|*.xls;*.xlsx";
+                if (fileDialog.ShowDialog() == true)
+                {
+                    string state = CommonExcute.GetStringByName("zhuangtai");
+                    string content = CommonExcute.GetStringByName("guanjianzi");
+                    var dt = CommonExcute.ExcelToDataTable(fileDialog.FileName);
+                    if (dt == null)
+                    {
+                        DialogWindow.ShowMessage(CommonExcute.GetStringByName("tishi17"), CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
+                        return;
+                    }
+                    if (!dt.Columns.Contains(state) || !dt.Columns.Contains(content))
+                    {
+                        DialogWindow.ShowMessage($"{CommonExcute.GetStringByName("daorushibai")}\r\n{CommonExcute.GetStringByName("meiyouzhaodao")}[{state}][{content}]{CommonExcute.GetStringByName("lie")}", CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
+                        return;
+                    }
+                    foreach (DataRow row in dt.Rows.Cast<DataRow>().Where(t => !string.IsNullOrWhiteSpace(t[state].ToString()) && !string.IsNullOrWhiteSpace(t[content].ToString())))
+                    {
+                        SQLiteCommon.ExecuteSql("insert into recognhanguppara(content,state) values(@content,@state)", new SQLiteParameter("@content", row[content].ToString()), new SQLiteParameter("@state", row[state].ToString()));
+                    }
+                    Init();
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
         }
 
+        /// <summary>
+        /// 导出：状态、关键字 两列
+        /// </summary>
         private void Export()
         {
+            try
+            {
+                if (HangupParaList?.Count > 0)
+                {
+                    SaveFileDialog fileDialog = new SaveFileDialog();
+                    fileDialog.Filter = $"{CommonExcute.GetStringByName("excelwenjian")}|*.xls";
+                    fileDialog.DefaultExt = "xls";
+                    if (fileDialog.ShowDialog() == true)
+                    {
+                        DataTable dt = new DataTable();
+                        dt.Columns.Add(CommonExcute.GetStringByName("zhuangtai"));
+                        dt.Columns.Add(CommonExcute.GetStringByName("guanjianzi"));
+                        HangupParaList.ForEach(t => dt.Rows.Add(t.state, t.content));
+                        CommonExcute.DataTableToExcel(dt, fileDialog.FileName);
+                        DialogWindow.ShowMessage(CommonExcute.GetStringByName("daochuwancheng"), CommonExcute.GetStringByName("tishi"));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
         }
 
         private HangupPara selectedHangupPara;

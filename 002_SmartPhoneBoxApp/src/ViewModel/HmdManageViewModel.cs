@@ -372,7 +372,47 @@ namespace SmartPhoneBoxApp.ViewModel
         /// </summary>
         private void Export()
         {
-            
+            try
+            {
+                if (HmdManageList?.Count > 0)
+                {
+                    SaveFileDialog fileDialog = new SaveFileDialog();
+                    fileDialog.Filter = $"{CommonExcute.GetStringByName("excelwenjian")}|*.xls";
+                    fileDialog.DefaultExt = "xls";
+                    if (fileDialog.ShowDialog() == true)
+                    {
+                        Task.Factory.StartNew(() =>
+                        {
+                            try
+                            {
+                                IsBusy = true;
+                                BusyContent = CommonExcute.GetStringByName("zhengzaidaochu");
+                                //当前查询条件下的全部号码，列名与导入相同
+                                var sql = $"select phonenumber from hmdmanage {WhereContent}";
+                                var dt = Global.ProgramType == PType.LAN ? Global.LanDBCommon.GetDataTable(sql) : SQLiteCommon.GetDataTableBySql(sql);
+                                dt.Columns[0].ColumnName = CommonExcute.GetStringByName("haoma");
+                                CommonExcute.DataTableToExcel(dt, fileDialog.FileName);
+                                Application.Current.Dispatcher.Invoke(() =>
+                                {
+                                    DialogWindow.ShowMessage(CommonExcute.GetStringByName("daochuwancheng"), CommonExcute.GetStringByName("tishi"));
+                                });
+                            }
+                            catch (Exception ex)
+                            {
+                                CommonExcute.WriteException(ex);
+                            }
+                            finally
+                            {
+                                IsBusy = false;
+                            }
+                        });
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
         }
 
         private int currPage;
