@@ -471,11 +471,8 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     Common.Global.IsBusy = true;
                     Common.Global.BusyIndicateMsg = Common.CommonExcute.GetStringByName("zhengzaixiufu");
-                    bool result;
-                    lock (Common.RealTimeState.SDKLock)
-                    {
-                        result = !string.IsNullOrWhiteSpace(GetCCID()) && SetVolte(VolteEnable);
-                    }
+                    // GetCCID and SetVolte take SDKLock for each AT command only, not across their waits.
+                    bool result = !string.IsNullOrWhiteSpace(GetCCID()) && SetVolte(VolteEnable);
                     if (!isAuto)
                     {
                         Application.Current.Dispatcher.Invoke(() =>
@@ -601,9 +598,12 @@ namespace SmartPhoneBoxApp.ViewModel
                     for (int i = 0; i < 3; i++)
                     {
                         Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},'AT+QMBNCFG=\"SELECT\",\"ROW_Generic_3GPP\"')", Common.Global.DeviceInfo.deviceName));
-                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "AT+QMBNCFG=\"SELECT\",\"ROW_Generic_3GPP\"");
-                        strRst = Marshal.PtrToStringAnsi(pIP);
-                        SmartPhoneBoxSDK.Free(pIP);
+                        lock (Common.RealTimeState.SDKLock)
+                        {
+                            IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "AT+QMBNCFG=\"SELECT\",\"ROW_Generic_3GPP\"");
+                            strRst = Marshal.PtrToStringAnsi(pIP);
+                            SmartPhoneBoxSDK.Free(pIP);
+                        }
                         Common.CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi {0}", strRst));
                         // A reply counts as success if it contains "ok" in any letter case. The
                         // test is a substring check, so any reply text that includes those two
@@ -631,9 +631,12 @@ namespace SmartPhoneBoxApp.ViewModel
                     // The AUTOSEL value is the inverse of enable: 0 when enabling and 1 when
                     // disabling. The IMS value below follows enable directly.
                     Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},'AT+QMBNCFG=\"AUTOSEL\",{1}')", Common.Global.DeviceInfo.deviceName, (!enable ? 1 : 0)));
-                    IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, string.Format("AT+QMBNCFG=\"AUTOSEL\",{0}", (!enable ? 1 : 0)));
-                    strRst = Marshal.PtrToStringAnsi(pIP);
-                    SmartPhoneBoxSDK.Free(pIP);
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, string.Format("AT+QMBNCFG=\"AUTOSEL\",{0}", (!enable ? 1 : 0)));
+                        strRst = Marshal.PtrToStringAnsi(pIP);
+                        SmartPhoneBoxSDK.Free(pIP);
+                    }
                     Common.CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi {0}", strRst));
                     if (!string.IsNullOrEmpty(strRst) && strRst.ToLower().Contains("ok"))
                     {
@@ -652,9 +655,12 @@ namespace SmartPhoneBoxApp.ViewModel
                 for (int i = 0; i < 3; i++)
                 {
                     Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},'AT+QCFG=\"IMS\",{1}')", Common.Global.DeviceInfo.deviceName, (enable ? 1 : 0)));
-                    IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, string.Format("AT+QCFG=\"IMS\",{0}", (enable ? 1 : 0)));
-                    strRst = Marshal.PtrToStringAnsi(pIP);
-                    SmartPhoneBoxSDK.Free(pIP);
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, string.Format("AT+QCFG=\"IMS\",{0}", (enable ? 1 : 0)));
+                        strRst = Marshal.PtrToStringAnsi(pIP);
+                        SmartPhoneBoxSDK.Free(pIP);
+                    }
                     Common.CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi {0}", strRst));
                     if (!string.IsNullOrEmpty(strRst) && strRst.ToLower().Contains("ok"))
                     {
@@ -672,9 +678,12 @@ namespace SmartPhoneBoxApp.ViewModel
                 for (int i = 0; i < 3; i++)
                 {
                     Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},'at+cfun=1,1')", Common.Global.DeviceInfo.deviceName));
-                    IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+cfun=1,1");
-                    strRst = Marshal.PtrToStringAnsi(pIP);
-                    SmartPhoneBoxSDK.Free(pIP);
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+cfun=1,1");
+                        strRst = Marshal.PtrToStringAnsi(pIP);
+                        SmartPhoneBoxSDK.Free(pIP);
+                    }
                     Common.CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi {0}", strRst));
                     if (!string.IsNullOrEmpty(strRst) && strRst.ToLower().Contains("ok"))
                     {
@@ -697,9 +706,12 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
 
                     Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},'at+creg?')", Common.Global.DeviceInfo.deviceName));
-                    IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+creg?");
-                    strRst = Marshal.PtrToStringAnsi(pIP);
-                    SmartPhoneBoxSDK.Free(pIP);
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+creg?");
+                        strRst = Marshal.PtrToStringAnsi(pIP);
+                        SmartPhoneBoxSDK.Free(pIP);
+                    }
                     Common.CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi {0}", strRst));
                     if (!string.IsNullOrEmpty(strRst) && strRst.ToLower().Contains("ok"))
                     {
@@ -853,9 +865,12 @@ namespace SmartPhoneBoxApp.ViewModel
                 for (int i = 0; i < 3; i++)
                 {
                     Common.CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},{1})", Common.Global.DeviceInfo.deviceName, "at+iccid"));
-                    IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+iccid");
-                    strRst = Marshal.PtrToStringAnsi(pIP);
-                    SmartPhoneBoxSDK.Free(pIP);
+                    lock (Common.RealTimeState.SDKLock)
+                    {
+                        IntPtr pIP = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(Common.Global.DeviceInfo.deviceName, "at+iccid");
+                        strRst = Marshal.PtrToStringAnsi(pIP);
+                        SmartPhoneBoxSDK.Free(pIP);
+                    }
                     Common.CommonExcute.WriteLog("Return ExcuteAtCommand_Multi " + strRst);
                     if (!string.IsNullOrEmpty(strRst) && strRst.ToLower().Contains("ok"))
                     {
