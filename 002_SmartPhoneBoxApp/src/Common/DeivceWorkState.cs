@@ -10,9 +10,6 @@ namespace SmartPhoneBoxApp.Common
         CONNECTED,
         HANGUP,
         OUTGOING,
-        RINGBACK,
-
-        // 其他调用处对空闲(不在通话中)的叫法
-        FREE = IDLE, LEISURE = IDLE, NONE = IDLE, UNKONW = IDLE
+        RINGBACK
     }
 }

@@ -40,9 +40,9 @@ namespace SmartPhoneBoxApp.Common
                 #region 切换通道
                 bool isSwitch = false;
                 // Switching applies only when the audio switch is connected and enabled and the
-                // call is still live. A device in UNKONW or HANGUP skips this block.
+                // call is still live. A device in IDLE or HANGUP skips this block.
                 if (Global.IsASConnected && Global.PeripheralStateInfo.asisenable
-                    && model.deviceWorkState != DeivceWorkState.UNKONW
+                    && model.deviceWorkState != DeivceWorkState.IDLE
                     && model.deviceWorkState != DeivceWorkState.HANGUP)
                 {
                     #region 把远端的音频切换出来
@@ -112,7 +112,7 @@ namespace SmartPhoneBoxApp.Common
                 // The status text changes only while a notice window is open and the call is still
                 // live.
                 if (nowPhoneNotice != null
-                    && model.deviceWorkState != DeivceWorkState.UNKONW
+                    && model.deviceWorkState != DeivceWorkState.IDLE
                     && model.deviceWorkState != DeivceWorkState.HANGUP)
                 {
                     nowPhoneNotice.viewModel.TransferState = CommonExcute.GetStringByName("rengongmoshi");
@@ -122,7 +122,7 @@ namespace SmartPhoneBoxApp.Common
                 #region 开启AI
                 if (Global.PeripheralStateInfo.asisenable
                     && Global.IsASConnected
-                    && model.deviceWorkState != DeivceWorkState.UNKONW
+                    && model.deviceWorkState != DeivceWorkState.IDLE
                     && model.deviceWorkState != DeivceWorkState.HANGUP)
                 {
                     // This uses the same guard as the channel switch. It is checked again because
@@ -194,7 +194,7 @@ namespace SmartPhoneBoxApp.Common
                         CommonExcute.WriteLog(string.Format("[{0}] 等待转接人工[{1}]", model.deviceName, i + 1));
                         // The wait ends without a hang-up when this device is itself flagged
                         // isTransfer or when the call is no longer live.
-                        if (model.isTransfer == false && model.deviceWorkState != DeivceWorkState.HANGUP && model.deviceWorkState != DeivceWorkState.UNKONW)
+                        if (model.isTransfer == false && model.deviceWorkState != DeivceWorkState.HANGUP && model.deviceWorkState != DeivceWorkState.IDLE)
                         {
                             // An agent counts as free when no device in DeviceList is flagged
                             // isTransfer. The first free pass stops the wait audio and transfers

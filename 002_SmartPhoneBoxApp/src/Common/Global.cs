@@ -732,7 +732,7 @@ namespace SmartPhoneBoxApp.Common
 						{
 							while (true)
 							{
-								if (item.deviceWorkState == DeivceWorkState.HANGUP || item.deviceWorkState == DeivceWorkState.NONE)
+								if (item.deviceWorkState == DeivceWorkState.HANGUP || item.deviceWorkState == DeivceWorkState.IDLE)
 								{
 									break;
 								}

@@ -1016,7 +1016,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 saveModel = new Common.SaveCallLogInfo() { devicename = device.deviceName };
                                 Global.SaveCallLogInfoList.Add(saveModel);
                             }
-                            if (device != null && device.deviceWorkState != DeivceWorkState.LEISURE)
+                            if (device != null && device.deviceWorkState != DeivceWorkState.IDLE)
                             {
                                 saveModel.remark = this.CallRemark;
                             }
@@ -1369,7 +1369,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     this.CallRemarkEnable = System.Windows.Visibility.Visible;
                     //获取电话匹配的设备
-                    var deviceInfo = Global.DeviceList.FirstOrDefault(t => t.deviceWorkState != DeivceWorkState.LEISURE && t.deviceWorkState != DeivceWorkState.HANGUP);
+                    var deviceInfo = Global.DeviceList.FirstOrDefault(t => t.deviceWorkState != DeivceWorkState.IDLE && t.deviceWorkState != DeivceWorkState.HANGUP);
                     if (deviceInfo != null)
                     {
                         var saveInfo = Global.SaveCallLogInfoList.FirstOrDefault(t => t.devicename == deviceInfo.deviceName);

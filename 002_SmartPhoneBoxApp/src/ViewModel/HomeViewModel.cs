@@ -1086,11 +1086,11 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     //等待此通道呼出
                     CommonExcute.WriteLog("自动轮询等待呼出");
-                    // The device must first leave FREE/HANGUP. Otherwise the end-of-call wait
+                    // The device must first leave IDLE/HANGUP. Otherwise the end-of-call wait
                     // below would pass at once, before the call has started.
                     while (true)
                     {
-                        if (getDevice.deviceWorkState != DeivceWorkState.FREE && getDevice.deviceWorkState != DeivceWorkState.HANGUP)
+                        if (getDevice.deviceWorkState != DeivceWorkState.IDLE && getDevice.deviceWorkState != DeivceWorkState.HANGUP)
                         {
                             break;
                         }
@@ -1102,7 +1102,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     CommonExcute.WriteLog("自动轮询等待结束通话");
                     while (true)
                     {
-                        if (getDevice.deviceWorkState == DeivceWorkState.FREE || getDevice.deviceWorkState == DeivceWorkState.HANGUP)
+                        if (getDevice.deviceWorkState == DeivceWorkState.IDLE || getDevice.deviceWorkState == DeivceWorkState.HANGUP)
                         {
                             break;
                         }
@@ -1149,7 +1149,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         if (PollingList.Any(t => t == item.deviceName))
                         {
                             item.IsPolling = false;
-                            if (item.deviceWorkState != DeivceWorkState.HANGUP && item.deviceWorkState != DeivceWorkState.FREE)
+                            if (item.deviceWorkState != DeivceWorkState.HANGUP && item.deviceWorkState != DeivceWorkState.IDLE)
                             {
                                 CommonExcute.CommHangUp(item);
                             }
@@ -2187,7 +2187,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                     // three more seconds before dialling.
                                                     while (true)
                                                     {
-                                                        if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.FREE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP)
+                                                        if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.IDLE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP)
                                                         {
                                                             System.Threading.Thread.Sleep(3000);
                                                             break;
@@ -2286,7 +2286,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                         }
                                                     }
 
-                                                    if (callResult == false && (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.FREE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP))
+                                                    if (callResult == false && (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.IDLE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP))
                                                     {
                                                         // timeCount 0 on an idle device puts the number back
                                                         // and stops the task. It first waits for the device
@@ -2320,7 +2320,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                             {
                                                                 System.Threading.Thread.Sleep(1000);
 
-                                                                if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.FREE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP)
+                                                                if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.IDLE || autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.HANGUP)
                                                                 {
                                                                     break;
                                                                 }
@@ -2345,7 +2345,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                             else
                                             {
                                                 // An empty list stops the timer and waits for the
-                                                // device to be FREE; HANGUP does not end this wait.
+                                                // device to be IDLE; HANGUP does not end this wait.
                                                 // The task is then marked stopped.
                                                 Application.Current.Dispatcher.Invoke(() =>
                                                 {
@@ -2358,7 +2358,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 {
                                                     System.Threading.Thread.Sleep(1000);
 
-                                                    if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.FREE)
+                                                    if (autoCallModel.deviceInfo.deviceWorkState == DeivceWorkState.IDLE)
                                                     {
                                                         break;
                                                     }
