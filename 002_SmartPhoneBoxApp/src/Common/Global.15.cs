@@ -508,7 +508,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     lock (WsResultList)
                     {
-                        WsResultList.Add(CommonExcute.StringToObject<ServerResult>(data));
+                        WsResultList.Add(message.ToObject<ServerResult>());
                     }
                 }
                 else if (device == null)
