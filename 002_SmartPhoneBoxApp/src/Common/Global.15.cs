@@ -26,7 +26,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 开始本地通话录音(一个通话可有多段，挂机时合并)
         /// </summary>
-        private static void NewRecordStart(DeviceInfo excuteDeviceInfo, string phone, bool isPhoneOut)
+        public static void NewRecordStart(DeviceInfo excuteDeviceInfo, string phone, bool isPhoneOut)
         {
             try
             {
@@ -60,7 +60,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 停止本地录音。isEnd 为 false 时只暂停(设备断开)，各段留到重连后继续；为 true 时合并成一个文件记入通话记录
         /// </summary>
-        private static void NewRecordStop(DeviceInfo excuteDeviceInfo, bool isEnd = true)
+        public static void NewRecordStop(DeviceInfo excuteDeviceInfo, bool isEnd = true)
         {
             try
             {

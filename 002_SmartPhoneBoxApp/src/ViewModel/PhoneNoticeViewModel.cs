@@ -804,9 +804,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
-                Task.Factory.StartNew(() =>
-                {
-                });
+                Global.NewRecordStart(this.CurrDeviceInfo, this.PhoneNumber, this.CurrDeviceInfo.IsPhoneOut);
                 RefreshRecordState();
             }
             catch (Exception ex)
@@ -819,6 +817,8 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
+                //通话中只暂停，各段挂机时合并记入通话记录；已挂机则现在合并
+                Global.NewRecordStop(this.CurrDeviceInfo, this.CurrDeviceInfo.PhoneNumber == null);
                 RefreshRecordState();
             }
             catch (Exception ex)
