@@ -90,7 +90,7 @@ namespace ZENVIVEL.Data
             return ExecuteSql(sql, new Dictionary<string, object>());
         }
 
-        private int ExecuteSql(string sql, Dictionary<string, object> values)
+        public int ExecuteSql(string sql, Dictionary<string, object> values)
         {
             switch (SQLType)
             {

@@ -605,6 +605,35 @@ namespace SmartPhoneBoxApp.Common
             }
         }
 
+        /// <summary>
+        /// 单机版在本地SQLite、网络版在服务器执行，值都以参数传入(键带@)
+        /// </summary>
+        private static void ExecuteRowSql(string sql, Dictionary<string, object> values)
+        {
+            try
+            {
+                if (ProgramType == PType.LAN)
+                {
+                    LanDBCommon.ExecuteSql(sql, values);
+                    return;
+                }
+                SQLiteCommon.ExecuteSql(sql, values.Select(t => new SQLiteParameter(t.Key, t.Value ?? DBNull.Value)).ToArray());
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+            }
+        }
+
+        /// <summary>
+        /// 挂机后在弹屏填写的备注：通话记录已在挂机时写入，改写这次通话的那一条
+        /// </summary>
+        public static void UpdateCallLogRemark(DeviceInfo excuteDeviceInfo, string number, string remark)
+        {
+            ExecuteRowSql("update calllog set remark = @remark where devicename = @devicename and number = @number and answertime = @answertime",
+                new Dictionary<string, object> { { "@remark", remark }, { "@devicename", excuteDeviceInfo.deviceName }, { "@number", number ?? string.Empty }, { "@answertime", excuteDeviceInfo.dialTime } });
+        }
+
         [Table(Name = "calllog")]
         private class CallLogRow
         {

@@ -355,9 +355,11 @@ namespace SmartPhoneBoxApp.ViewModel
                         Global.SaveCallLogInfoList.Add(callLogInfo);
                     }
                     var currDevice = Global.DeviceList.FirstOrDefault(t => t.deviceName == this.DeviceName);
-                    if (currDevice != null && currDevice.deviceWorkState != DeivceWorkState.IDLE)
+                    callLogInfo.remark = remarkstr;
+                    //挂机后通话记录已写入，备注写到这次通话的记录
+                    if (currDevice != null && (currDevice.deviceWorkState == DeivceWorkState.IDLE || currDevice.deviceWorkState == DeivceWorkState.HANGUP))
                     {
-                        callLogInfo.remark = remarkstr;
+                        Global.UpdateCallLogRemark(currDevice, this.PhoneNumber, remarkstr);
                     }
                 }
             }
