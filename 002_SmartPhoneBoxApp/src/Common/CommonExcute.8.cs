@@ -375,7 +375,7 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
-        /// 拨号，最多尝试3次、间隔1秒；timeCount 为实际尝试次数（检查未通过时为0）。
+        /// 拨号，最多尝试3次、间隔1秒；timeCount 为实际尝试次数（检查未通过时为0，黑名单号码为1）。
         /// 虚商云设置了拨号间隔时先等到间隔结束，开启设备密码时用密码拨号。
         /// </summary>
         public static bool CommDial(DeviceInfo deviceInfo, string number, ref int timeCount, bool isAutoCall, bool autoPollEnable, string hmdType = "")
@@ -385,6 +385,13 @@ namespace SmartPhoneBoxApp.Common
             {
                 if (deviceInfo == null || string.IsNullOrWhiteSpace(number) || !CheckDeviceEnable(deviceInfo, !isAutoCall && !autoPollEnable))
                 {
+                    return false;
+                }
+                //黑名单号码不拨打，按失败一次计，自动呼叫跳过该号码而不停止任务
+                if (Global.IsHmdNumber(number, false))
+                {
+                    WriteLog($"[{deviceInfo.deviceName}] 黑名单号码不拨打 [{number}]");
+                    timeCount = 1;
                     return false;
                 }
                 CloudManage cloudManage = Global.TempCloudManage;

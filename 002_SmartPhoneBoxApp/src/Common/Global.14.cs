@@ -139,6 +139,12 @@ namespace SmartPhoneBoxApp.Common
                         NewCall(excuteDeviceInfo, callState, number, false);
                         excuteDeviceInfo.deviceWorkState = DeivceWorkState.INCOMING;
                         stateName = "huru";
+                        if (IsHmdNumber(excuteDeviceInfo.PhoneNumber, true))
+                        {
+                            CommonExcute.WriteLog($"[{excuteDeviceInfo.deviceName}] 黑名单来电挂断 [{excuteDeviceInfo.PhoneNumber}]");
+                            CommonExcute.CommHangUp(excuteDeviceInfo);
+                            break;
+                        }
                         if (ConfigInfo.IsInCallAudioEnable == true)
                         {
                             InCallAudioStart(excuteDeviceInfo);

@@ -479,6 +479,14 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
+        /// 号码是否在黑名单：呼入查类型"0"，呼出查其它类型
+        /// </summary>
+        public static bool IsHmdNumber(string number, bool isCallIn)
+        {
+            return AllHmdManageList?.Any(t => t.PhoneNumber == number && (t.Type == "0") == isCallIn) == true;
+        }
+
+        /// <summary>
         /// 加载黑名单
         /// </summary>
         public static void InitHmdManage()
