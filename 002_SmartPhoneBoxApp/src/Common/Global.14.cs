@@ -358,6 +358,10 @@ namespace SmartPhoneBoxApp.Common
                 localnumber = ViewModelLocator.CMSIMStateVM.CCIDPhoneNumberList?.FirstOrDefault(t => t.ccid == excuteDeviceInfo.CCID)?.phonenumber
             };
             InsertRow(row);
+            if (excuteDeviceInfo.IsPhoneOut && !string.IsNullOrWhiteSpace(number))
+            {
+                UpdateContactsDialState(row);
+            }
             foreach (AIAnswerInfoModel item in excuteDeviceInfo.AIAnswerInfoList ?? new List<AIAnswerInfoModel>())
             {
                 InsertRow(new AIAnswerRow() { aianswerid = row.number + row.answertime, type = item.type, starttime = item.starttime, content = item.content, audiofile = item.audiofile, startts = item.startts, endts = item.endts });
@@ -638,6 +642,15 @@ namespace SmartPhoneBoxApp.Common
         {
             ExecuteRowSql("update calllog set remark = @remark where devicename = @devicename and number = @number and answertime = @answertime",
                 new Dictionary<string, object> { { "@remark", remark }, { "@devicename", excuteDeviceInfo.deviceName }, { "@number", number ?? string.Empty }, { "@answertime", excuteDeviceInfo.dialTime } });
+        }
+
+        /// <summary>
+        /// 呼出挂机后同联系人页"更新拨打信息"一样更新该号码联系人的拨打状态、接通状态和时间，开启自动分组时移到已拨打组(-2)
+        /// </summary>
+        private static void UpdateContactsDialState(CallLogRow row)
+        {
+            ExecuteRowSql($"update contactsinfo set dialstate = '1', talkstate = @talkstate, dialtime = @dialtime{(ConfigInfo.IsAutoGroup == true ? ", groupid = -2" : "")} where phone = @phone",
+                new Dictionary<string, object> { { "@talkstate", row.talktime == "0" ? "0" : "1" }, { "@dialtime", row.answertime }, { "@phone", row.number } });
         }
 
         [Table(Name = "calllog")]
