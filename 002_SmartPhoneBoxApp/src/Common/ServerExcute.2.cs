@@ -215,7 +215,8 @@ namespace SmartPhoneBoxApp.Common
                         break;
                     }
                     int timeCount = 0;
-                    state = CommonExcute.CommDial(deviceInfo, number, ref timeCount, false, false);
+                    //服务请求不在本机弹提示框，未通过检查直接应答false
+                    state = CommonExcute.CheckDeviceEnable(deviceInfo, false) && CommonExcute.CommDial(deviceInfo, number, ref timeCount, false, false);
                     break;
                 case "HangUp":
                     state = CommonExcute.CommHangUp(deviceInfo);
