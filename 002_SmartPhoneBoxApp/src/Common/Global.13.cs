@@ -32,7 +32,7 @@ namespace SmartPhoneBoxApp.Common
         private static int currASState = -1;
         private static int currCBState = -1;
         private static BOOTUP_STATE_E deviceBootUpState = BOOTUP_STATE_E.DEVICE_BOOTUP_FINISHED;
-        private static DeviceInfo deviceInfo;
+        private static DeviceInfo deviceInfo = new DeviceInfo() { deviceName = string.Empty, deviceType = DeviceType.UnKnown };
         private static ObservableCollection<DeviceInfo> deviceList = new ObservableCollection<DeviceInfo>();
         private static Brush mc1Brush = Brushes.Red;
         private static Brush mc2Brush = Brushes.Red;
