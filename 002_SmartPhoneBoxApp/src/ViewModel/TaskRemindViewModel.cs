@@ -88,11 +88,10 @@ namespace SmartPhoneBoxApp.ViewModel
             {
                 if (SelectedTaskRemind == null) return;
                 TaskRemindEdit form = new TaskRemindEdit(SelectedTaskRemind) { Owner = Application.Current.MainWindow };
-                if (form.ShowDialog() == true)
-                {
-                    Global.InitTaskRemindList();
-                    Search();
-                }
+                //"重新提醒"后直接关闭时对话框返回false，也要重新加载监听的列表
+                form.ShowDialog();
+                Global.InitTaskRemindList();
+                Search();
             }
             catch (Exception ex)
             {
