@@ -828,6 +828,9 @@ namespace SmartPhoneBoxApp.Common
                                         if (uploadResult)
                                         {
                                             CommonExcute.WriteLog($@"UploadFile True [{unUploadRecord.recordpath}]");
+                                            //上传成功后标记，下次启动不再补传
+                                            LanDBCommon.ExecuteSql("update recordupload set isupload = true where userid = @userid and recordpath = @recordpath",
+                                                new Dictionary<string, object> { { "@userid", LoginUser.ID }, { "@recordpath", unUploadRecord.recordpath } });
                                             break;
                                         }
                                         Thread.Sleep(1000);
