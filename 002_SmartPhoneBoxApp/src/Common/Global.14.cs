@@ -618,7 +618,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 单机版在本地SQLite、网络版在服务器执行，值都以参数传入(键带@)
         /// </summary>
-        private static void ExecuteRowSql(string sql, Dictionary<string, object> values)
+        public static void ExecuteRowSql(string sql, Dictionary<string, object> values)
         {
             try
             {

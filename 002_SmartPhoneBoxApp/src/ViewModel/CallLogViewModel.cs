@@ -5,12 +5,10 @@ using SmartPhoneBoxApp.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using WpfUIKit.Controls;
-using ZENVIVEL.Data.DefineAttribute;
 
 namespace SmartPhoneBoxApp.ViewModel
 {
@@ -42,12 +40,6 @@ namespace SmartPhoneBoxApp.ViewModel
         public ICommand CommandDownPage { get; set; }
         public ICommand CommandExportCall { get; set; }
         public ICommand CommandDeleteCall { get; set; }
-
-        [Table(Name = "calllog")]
-        private class CallLogKey
-        {
-            [Column(PrimarkKey = true)] public int id { get; set; }
-        }
 
         private bool IsLanUser
         {
@@ -126,14 +118,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     foreach (CallLogRecord item in list)
                     {
-                        if (Global.ProgramType == PType.LAN)
-                        {
-                            Global.LanDBCommon.Delete(new CallLogKey() { id = item.id });
-                        }
-                        else
-                        {
-                            SQLiteCommon.ExecuteSql("delete from calllog where id = @id", new SQLiteParameter("@id", item.id));
-                        }
+                        Global.ExecuteRowSql("delete from calllog where id = @id", new Dictionary<string, object> { { "@id", item.id } });
                     }
                     Search();
                 }
