@@ -66,7 +66,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     for (int i = 0; i < dataKeyList.Count; i++)
                     {
-                        pvalueList.Add(string.Format("{0}={1}", dataKeyList[i], dataValueList[i]));
+                        pvalueList.Add(string.Format("{0}={1}", WebUtility.UrlEncode(dataKeyList[i]), WebUtility.UrlEncode(dataValueList[i])));
                     }
                 }
                 Parameters = string.Join("&", pvalueList);
