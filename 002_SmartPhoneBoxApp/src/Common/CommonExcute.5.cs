@@ -347,7 +347,7 @@ namespace SmartPhoneBoxApp.Common
 
                             if (string.IsNullOrWhiteSpace(deviceInfo.InAudioName))
                             {
-                                deviceInfo.InAudioName = deviceInfo.InAudioName;
+                                deviceInfo.InAudioName = deviceInfo.deviceName;
                                 deviceInfo.OutAudioName = deviceInfo.InAudioName;
                             }
                             WriteLog($"声卡信息匹配完成 devicename=[{deviceInfo.deviceName}] inaudioname=[{deviceInfo.InAudioName}] outaudioname=[{deviceInfo.OutAudioName}]");
