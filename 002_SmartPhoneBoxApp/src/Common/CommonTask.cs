@@ -53,7 +53,14 @@ namespace SmartPhoneBoxApp.Common
                     // The job runs after Pop has released the lock, so AddTask callers are not
                     // blocked while a job executes.
                     var Task = Pop();
-                    Task();
+                    try
+                    {
+                        Task();
+                    }
+                    catch (Exception)
+                    {
+                        // A failing job must not stop the worker; later jobs still run.
+                    }
                 }
             });
         }
