@@ -57,7 +57,13 @@ namespace SmartPhoneBoxApp.Common
                     var Task = Pop();
                     // The job runs outside the lock, so AddTask on this instance can enqueue while
                     // a job is running.
-                    Task();
+                    try
+                    {
+                        Task();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             });
         }
