@@ -119,6 +119,7 @@ namespace SmartPhoneBoxApp.Common
                                 // stops early once a name matches.
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -389,6 +390,8 @@ namespace SmartPhoneBoxApp.Common
                                         // This branch is also reached when the token fails:
                                         // AIIndex is still -1 from before, so a second dialog
                                         // follows the first.
+                                        excuteDeviceInfo.WaveInEventAI.Dispose();
+                                        excuteDeviceInfo.WaveInEventAI = null;
                                         CommonExcute.WriteLog(string.Format("[{0}]语音识别启动失败,AppKey无效", excuteDeviceInfo.deviceName));
                                         System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                         {
@@ -824,8 +827,8 @@ namespace SmartPhoneBoxApp.Common
 
                                         }
                                     };
-                                    // Set before the connection check, so AIRunEnable stays true
-                                    // in this branch even when all connection attempts fail.
+                                    // Set before the connection check; AIRunEnable is cleared
+                                    // again below when all connection attempts fail.
                                     excuteDeviceInfo.AIRunEnable = true;
                                     excuteDeviceInfo.AIDialogResult = string.Empty;
                                     excuteDeviceInfo.UnRecordLogList = new List<UnRecordLogModel>();
@@ -961,6 +964,7 @@ namespace SmartPhoneBoxApp.Common
                                     else
                                     {
                                         CommonExcute.WriteLog(string.Format("[{0}]语音识别启动失败", excuteDeviceInfo.deviceName));
+                                        excuteDeviceInfo.AIRunEnable = false;
                                     }
                                 }
                                 else
