@@ -542,9 +542,8 @@ namespace SmartPhoneBoxApp.Common
                         if (GlobalDBList.TaskRemindList != null && GlobalDBList.TaskRemindList.Count > 0)
                         {
                             // Picks reminders that are not yet done and whose RemindDateTime has
-                            // passed. Convert.ToDateTime throws on a bad date, and the outer catch
-                            // then ends this listener for good.
-                            List<TaskRemindModel> taskRemindModels = GlobalDBList.TaskRemindList.Where(t => t.IsExcute == false && Convert.ToDateTime(t.RemindDateTime) <= DateTime.Now).ToList();
+                            // passed. A reminder whose date cannot be read is not picked.
+                            List<TaskRemindModel> taskRemindModels = GlobalDBList.TaskRemindList.Where(t => t.IsExcute == false && IsRemindDue(t)).ToList();
                             if (taskRemindModels.Count > 0)
                             {
                                 foreach (var taskRemindModel in taskRemindModels)
@@ -585,6 +584,19 @@ namespace SmartPhoneBoxApp.Common
                     CommonExcute.WriteException(ex);
                 }
             });
+        }
+
+        private static bool IsRemindDue(TaskRemindModel taskRemindModel)
+        {
+            try
+            {
+                return Convert.ToDateTime(taskRemindModel.RemindDateTime) <= DateTime.Now;
+            }
+            catch (Exception ex)
+            {
+                CommonExcute.WriteException(ex);
+                return false;
+            }
         }
 
         /// <summary>
@@ -664,11 +676,11 @@ namespace SmartPhoneBoxApp.Common
                                 CommonExcute.WriteLog($"MC41设备供应商信息读取异常,重新写入");
                                 lock (RealTimeState.SDKLock)
                                 {
-                                    CommonExcute.WriteLog($"Send ResetToFactoryConfig_Multi({DeviceInfo.deviceName})");
+                                    CommonExcute.WriteLog($"Send ResetToFactoryConfig_Multi({deviceInfo.deviceName})");
                                     // The reset is sent under SDKLock, on the UI thread, after the
                                     // notice dialog closes. Other SDK calls are serialised by the
                                     // same lock.
-                                    bool result = SmartPhoneBoxSDK.ResetToFactoryConfig_Multi(DeviceInfo.deviceName);
+                                    bool result = SmartPhoneBoxSDK.ResetToFactoryConfig_Multi(deviceInfo.deviceName);
                                     CommonExcute.WriteLog($"Return ResetToFactoryConfig_Multi {result}");
                                 }
                             });
