@@ -313,11 +313,15 @@ namespace SmartPhoneBoxApp.Common
                                                     // CCID is present.
                                                     if (!string.IsNullOrWhiteSpace(DeviceInfo?.CCID))
                                                     {
-                                                        CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},at+cops?)", DeviceInfo?.deviceName));
-                                                        IntPtr IMEIptr = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(DeviceInfo?.deviceName, "at+cops?");
-                                                        string IMEI = Marshal.PtrToStringAnsi(IMEIptr);
-                                                        SmartPhoneBoxSDK.Free(IMEIptr);
-                                                        CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi [{0}]", IMEI));
+                                                        string IMEI;
+                                                        lock (RealTimeState.SDKLock)
+                                                        {
+                                                            CommonExcute.WriteLog(string.Format("Send ExcuteAtCommand_Multi({0},at+cops?)", DeviceInfo?.deviceName));
+                                                            IntPtr IMEIptr = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(DeviceInfo?.deviceName, "at+cops?");
+                                                            IMEI = Marshal.PtrToStringAnsi(IMEIptr);
+                                                            SmartPhoneBoxSDK.Free(IMEIptr);
+                                                            CommonExcute.WriteLog(string.Format("Return ExcuteAtCommand_Multi [{0}]", IMEI));
+                                                        }
                                                         // Replies without "cops" leave the previous carrier
                                                         // fields unchanged.
                                                         if (!string.IsNullOrWhiteSpace(IMEI) && IMEI.ToLower().Contains("cops"))
