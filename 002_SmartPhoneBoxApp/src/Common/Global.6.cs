@@ -157,9 +157,9 @@ namespace SmartPhoneBoxApp.Common
                                 // is done against Config.GetHangupPara.
                                 if (currDeviceInfo.deviceWorkState == DeivceWorkState.OUTGOING || currDeviceInfo.deviceWorkState == DeivceWorkState.RINGBACK)
                                 {
-                                    // An entry matches when the whole content string occurs in the
-                                    // result. The comma-split below is only used to break ties.
-                                    List<HangupPara> hangupPara = Config.GetHangupPara().Where(t => resultModel.resultMsg.Contains(t.content)).ToList();
+                                    // An entry matches when any of its comma-separated keywords
+                                    // occurs in the result. The comma-split below also breaks ties.
+                                    List<HangupPara> hangupPara = Config.GetHangupPara().Where(t => t.content.Split(',').Any(k => !string.IsNullOrEmpty(k) && resultModel.resultMsg.Contains(k))).ToList();
                                     if (hangupPara.Count > 0)
                                     {
                                         HangupPara HCPmodel;
@@ -230,10 +230,11 @@ namespace SmartPhoneBoxApp.Common
                                                     if (resultModel.resultMsg.Contains(kwitem))
                                                         itemList.Add(kwitem);
                                                 }
-                                                maxList.Add(itemList.FirstOrDefault(l => l.Length == itemList.Max(t => t.Length)));
+                                                if (itemList.Count > 0)
+                                                    maxList.Add(itemList.FirstOrDefault(l => l.Length == itemList.Max(t => t.Length)));
                                             }
 
-                                            string actionStr = maxList.FirstOrDefault(l => l.Length == maxList.Max(t => t.Length));
+                                            string actionStr = maxList.FirstOrDefault(l => l.Length == maxList.Max(t => t.Length)) ?? resultModel.resultMsg;
                                             RecognActionModel = RecognActionModel.Where(t => t.keyword.Contains(actionStr));
                                             if (RecognActionModel.Count() > 1)
                                             {
@@ -603,15 +604,16 @@ namespace SmartPhoneBoxApp.Common
                                             TransferArtificial(excuteDeviceInfo);
                                         });
                                     }
-                                    // Only this playback path skips isgotonextmainaction, so a
-                                    // step that has audio and only that flag falls back to
-                                    // restarting its timeout.
+                                    // The jump flags are honoured here as on the other paths;
+                                    // without any of them the step restarts its timeout.
                                     if (!string.IsNullOrWhiteSpace(actionModel.GoTo))
                                     {
                                         GotoAction(excuteDeviceInfo, actionModel);
                                     }
                                     else if (actionModel.isgotolastaction == true)
                                         GoToLastMainAction(excuteDeviceInfo);
+                                    else if (actionModel.isgotonextmainaction == true)
+                                        GoToNextMainAction(excuteDeviceInfo);
                                     else
                                         StartTimeOutCheck(excuteDeviceInfo, actionModel.name);
                                 }
