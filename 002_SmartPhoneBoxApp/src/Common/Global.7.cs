@@ -19,7 +19,7 @@ namespace SmartPhoneBoxApp.Common
             // call-handling thread.
             try
             {
-                if (!string.IsNullOrWhiteSpace(excuteDeviceInfo.MainActionName))
+                if (!string.IsNullOrWhiteSpace(excuteDeviceInfo.AIMainActionName))
                 {
                     // The target is looked up by AIMainActionName among steps flagged
                     // isaimainaction. The name is compared with bindingname, not name.
