@@ -454,9 +454,11 @@ namespace SmartPhoneBoxApp.Common
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 excuteDeviceInfo.AudioFileReaderOpposite = new AudioFileReader(playFile);
+                                TimeSpan playInterval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
                                 excuteDeviceInfo.IVRPlayAudioTimer = new DispatcherTimer();
                                 excuteDeviceInfo.IVRPlayAudioTimer.Tick += (s, a) =>
                                 {
+                                    ((DispatcherTimer)s).Interval = playInterval;
                                     Task.Factory.StartNew(() =>
                                     {
                                         try
@@ -485,11 +487,9 @@ namespace SmartPhoneBoxApp.Common
 
                                 };
                                 excuteDeviceInfo.IVRPlayAudioTimer.Start();
-                                // The interval is set after Start(), so the first tick uses the
-                                // default zero interval and plays almost at once; later ticks
-                                // repeat the file every TotalTime plus 3 seconds. Moving this line
-                                // above Start() would delay the first playback by one full cycle.
-                                excuteDeviceInfo.IVRPlayAudioTimer.Interval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
+                                // The first tick uses the default zero interval and plays almost
+                                // at once; each tick then sets the interval, so later ticks
+                                // repeat the file every TotalTime plus 3 seconds.
                             });
                         }
                         else
@@ -636,9 +636,11 @@ namespace SmartPhoneBoxApp.Common
                             {
 
                                 excuteDeviceInfo.AudioFileReaderOpposite = new AudioFileReader(playFile);
+                                TimeSpan playInterval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
                                 excuteDeviceInfo.IVRPlayAudioTimer = new DispatcherTimer();
                                 excuteDeviceInfo.IVRPlayAudioTimer.Tick += (s, a) =>
                                 {
+                                    ((DispatcherTimer)s).Interval = playInterval;
                                     Task.Factory.StartNew(() =>
                                     {
                                         try
@@ -663,11 +665,9 @@ namespace SmartPhoneBoxApp.Common
 
                                 };
                                 excuteDeviceInfo.IVRPlayAudioTimer.Start();
-                                // Set after Start() on purpose in effect: the first tick fires
-                                // immediately with the default interval, then the greeting repeats
-                                // every file length plus 3 seconds, e.g. a 12 s file replays every
-                                // 15 s.
-                                excuteDeviceInfo.IVRPlayAudioTimer.Interval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
+                                // The first tick fires immediately with the default interval and
+                                // sets the interval, then the greeting repeats every file length
+                                // plus 3 seconds, e.g. a 12 s file replays every 15 s.
                             });
                         }
                         else
