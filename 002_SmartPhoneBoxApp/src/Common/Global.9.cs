@@ -290,6 +290,7 @@ namespace SmartPhoneBoxApp.Common
                             if (File.Exists(playFile))
                             {
                                 excuteDeviceInfo.AudioFileReaderLocal = new AudioFileReader(playFile);
+                                AudioFileReader startReader = excuteDeviceInfo.AudioFileReaderLocal;
                                 lock (RealTimeState.SDKLock)
                                 {
                                     CommonExcute.WriteLog($"Send SetAudioEnable_Channel_To_Headset_Multi({excuteDeviceInfo.deviceName},0)");
@@ -301,6 +302,8 @@ namespace SmartPhoneBoxApp.Common
                                 }
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    //已结束播放则不再启动定时器
+                                    if (excuteDeviceInfo.AudioFileReaderLocal != startReader) return;
                                     excuteDeviceInfo.LocalPlayAudioTimer = new System.Windows.Threading.DispatcherTimer();
                                     excuteDeviceInfo.LocalPlayAudioTimer.Tick += (s, a) =>
                                     {
@@ -369,13 +372,17 @@ namespace SmartPhoneBoxApp.Common
                     //语音
                     CommonExcute.WriteLog($"[{excuteDeviceInfo.deviceName}] 播放来电铃声结束");
                     //关闭音频定时器
+                    AudioFileReader stoppedReader = null;
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         excuteDeviceInfo.LocalPlayAudioTimer?.Stop();
+                        stoppedReader = excuteDeviceInfo.AudioFileReaderLocal;
+                        excuteDeviceInfo.AudioFileReaderLocal = null;
                     });
                     //播放声音设备
                     excuteDeviceInfo.WaveOutLocal?.Stop();
                     excuteDeviceInfo.WaveOutLocal = null;
+                    stoppedReader?.Dispose();
                     excuteDeviceInfo.AudioFileReaderLocal?.Dispose();
                     excuteDeviceInfo.AudioFileReaderLocal = null;
                     //接到线路
