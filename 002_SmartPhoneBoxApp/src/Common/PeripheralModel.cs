@@ -12,8 +12,7 @@ namespace SmartPhoneBoxApp.Common
         }
 
         /// <summary>
-        /// Copies every setting except usemulticbenable, which keeps its default of false in the
-        /// new instance. A null model throws NullReferenceException on the first read.
+        /// Copies every setting. A null model throws NullReferenceException on the first read.
         /// </summary>
         public PeripheralModel(PeripheralModel model)
         {
@@ -31,6 +30,7 @@ namespace SmartPhoneBoxApp.Common
             remark = model.remark;
             waittransfererroraudio = model.waittransfererroraudio;
             cbcallcountswitchsim = model.cbcallcountswitchsim;
+            usemulticbenable = model.usemulticbenable;
         }
 
         // 自动切换SIM卡
