@@ -14,10 +14,10 @@ namespace SmartPhoneBoxApp
     {
         #region Dll
         /// <summary>
-        /// The leading backslash makes this a root-relative path on the current drive rather than a
-        /// path next to the executable.
+        /// A bare file name lets the loader resolve the library next to the executable rather than
+        /// at the root of the current drive.
         /// </summary>
-        public const string DllPath = @"\IspSdk.dll";
+        public const string DllPath = @"IspSdk.dll";
         #endregion
 
         #region 监听USB连接状态
