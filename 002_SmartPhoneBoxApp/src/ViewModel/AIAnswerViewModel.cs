@@ -143,11 +143,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                     // do not play together.
                                     CommonExcute.StopAudio();
                                     this.playModel.Ctlcontrols.play();
-                                    // The stop delay is the segment length in milliseconds, e.g.
-                                    // endts 9800 minus startts 5300 stops playback 4500 ms later.
-                                    // Because the seek starts one second early, the stop lands
-                                    // about one second before endts.
-                                    this.SetStopTime(Convert.ToInt32(model.endts) - Convert.ToInt32(model.startts));
+                                    // The stop delay is the segment length in milliseconds plus the
+                                    // early second of the seek, e.g. endts 9800 minus startts 5300
+                                    // stops playback 5500 ms later, so the stop lands at endts.
+                                    this.SetStopTime(Convert.ToInt32(model.endts) - Convert.ToInt32(model.startts) + (model.startts.Contains("-") ? 0 : 1000));
                                 }
                                 else
                                 {
