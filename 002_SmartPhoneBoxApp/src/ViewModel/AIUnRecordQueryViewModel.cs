@@ -153,12 +153,12 @@ namespace SmartPhoneBoxApp.ViewModel
                     where.Add(string.Format(@"datetime >= '{0}'", DateTimeStart.ToString("yyyy-MM-dd HH:mm:ss")));
                 }
 
-                // The end bound is pushed one day forward so the picked end day is included as a
-                // whole. Example: end 2024-03-05 10:20:00 becomes "datetime <= '2024-03-06
-                // 10:20:00'", which keeps the time of day and so also takes part of the next day.
+                // The end bound is moved to the start of the next day so the picked end day is
+                // included as a whole. Example: end 2024-03-05 10:20:00 becomes "datetime < '2024-03-06
+                // 00:00:00'", so no part of the next day is taken.
                 if (IsDateTimeEndEnable)
                 {
-                    where.Add(string.Format(@"datetime <= '{0}'", DateTimeEnd.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss")));
+                    where.Add(string.Format(@"datetime < '{0}'", DateTimeEnd.Date.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss")));
                 }
 
                 if (where.Count > 0)
