@@ -87,6 +87,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 isFindModule = true;
                                                 break;
                                             }
+                                            else
+                                            {
+                                                break;
+                                            }
                                         }
                                     }
                                     else
@@ -387,8 +391,9 @@ namespace SmartPhoneBoxApp.ViewModel
                                     Common.Global.BusyIndicateMsg = Common.CommonExcute.GetStringByName("zhengzaichongqimokuai");
                                     // Polls at most 60 times, 3 s apart, for about 3 minutes. The
                                     // loop stops early once both the CCID and the provider are
-                                    // reported. It still reports success after a timeout, because
-                                    // the success dialog follows the loop either way.
+                                    // reported. A timeout shows the failure dialog instead of the
+                                    // success dialog.
+                                    bool isRegistered = false;
                                     for (int i = 0; i < 60; i++)
                                     {
                                         // Clearing IsBusy or losing the connection aborts the
@@ -416,6 +421,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 }
                                                 if (!string.IsNullOrWhiteSpace(sIMService.sim_ccid) && !string.IsNullOrWhiteSpace(sIMService.service_provider))
                                                 {
+                                                    isRegistered = true;
                                                     break;
                                                 }   
                                             }
@@ -428,8 +434,15 @@ namespace SmartPhoneBoxApp.ViewModel
                                     }
                                     Application.Current.Dispatcher.Invoke(() =>
                                     {
-                                        Common.Global.InitOperatorInfo();
-                                        WpfUIKit.Controls.DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName("huankachenggong"), Common.CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Question);
+                                        if (isRegistered)
+                                        {
+                                            Common.Global.InitOperatorInfo();
+                                            WpfUIKit.Controls.DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName("huankachenggong"), Common.CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Question);
+                                        }
+                                        else
+                                        {
+                                            WpfUIKit.Controls.DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName("huankashibai"), Common.CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Error);
+                                        }
                                     });
                                 }
                                 else
@@ -537,6 +550,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 }
                 if (isSuc)
                 {
+                    isSuc = false;
                     //等待接通和挂断，一共已经2分钟
                     for (int i = 0; i < 120; i++)
                     {
@@ -566,6 +580,10 @@ namespace SmartPhoneBoxApp.ViewModel
                             Thread.Sleep(1000);
                             continue;
                         }
+                    }
+                    if (!model.isReturn)
+                    {
+                        Common.CommonExcute.CommHangUp(Common.Global.DeviceInfo);
                     }
                 }
             }
