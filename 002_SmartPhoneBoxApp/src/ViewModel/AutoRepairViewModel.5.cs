@@ -133,10 +133,11 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
 
                     // Any recorder that is already running is stopped and released before a new
-                    // one is created. The previous recordWaveFile is not disposed here before it
+                    // one is created. The previous recordWaveFile is disposed here before it
                     // is replaced.
                     recordWaveIn?.StopRecording();
                     recordWaveIn?.Dispose();
+                    recordWaveFile?.Dispose();
 
                     recordWaveIn = new WaveInEvent();
                     // 8 kHz mono here, and 8 kHz stereo in StartRecord below. Both write to the
@@ -178,6 +179,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     recordWaveIn?.StopRecording();
                     recordWaveIn?.Dispose();
+                    recordWaveFile?.Dispose();
 
                     recordWaveIn = new WaveInEvent();
                     recordWaveIn.WaveFormat = new WaveFormat(8000, 2);
@@ -495,13 +497,14 @@ namespace SmartPhoneBoxApp.ViewModel
                     CommonExcute.WriteLog($"Send RebootModule_Multi({Global.DeviceInfo.deviceName})");
                     var rebootRet = SmartPhoneBoxSDK.RebootModule_Multi(Global.DeviceInfo.deviceName);
                     CommonExcute.WriteLog($"Return RebootModule_Multi {rebootRet}");
+                    bool repaired = false;
                     if (rebootRet)
                     {
                         Global.BusyIndicateMsg = CommonExcute.GetStringByName("zhengzaichongqimokuai");
 
                         // Polls the module with a bare "at" up to 30 times, 3 seconds apart, so it
                         // waits about 90 seconds at most. It stops early once the reply contains
-                        // "ok", and the success dialog appears whether or not that reply ever
+                        // "ok", and the success dialog appears only if that reply
                         // came.
                         for (int i = 0; i < 30; i++)
                         {
@@ -519,6 +522,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     CommonExcute.WriteLog($"Return ExcuteAtCommand_Multi {atResult}");
                                     if (atResult != null && atResult.ToLower().Contains("ok"))
                                     {
+                                        repaired = true;
                                         break;
                                     }
                                 }
@@ -536,7 +540,14 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
-                        DialogWindow.ShowMessage(CommonExcute.GetStringByName("xiufuwancheng"), CommonExcute.GetStringByName("tishi"), System.Windows.MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Success);
+                        if (repaired)
+                        {
+                            DialogWindow.ShowMessage(CommonExcute.GetStringByName("xiufuwancheng"), CommonExcute.GetStringByName("tishi"), System.Windows.MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Success);
+                        }
+                        else
+                        {
+                            DialogWindow.ShowMessage(CommonExcute.GetStringByName("xiufushibai"), CommonExcute.GetStringByName("cuowu"), System.Windows.MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Error);
+                        }
                     }));
                 }
                 catch (Exception ex)
@@ -613,17 +624,17 @@ namespace SmartPhoneBoxApp.ViewModel
 
                             //升级运动芯片 0-不升级 1-EV785 2-EV784
                             int updateType = 0;
-                            // The chip-upgrade mode is chosen from SelectedDeviceType, not from
-                            // tempDeviceType. In automatic mode none of these names match, so
+                            // The chip-upgrade mode is chosen from tempDeviceType, so in automatic
+                            // mode the detected type is used. If no name matches,
                             // updateType stays 0.
-                            if (SelectedDeviceType == "EV785B" || SelectedDeviceType == "EV785C" || SelectedDeviceType == "EV780B")
+                            if (tempDeviceType == "EV785B" || tempDeviceType == "EV785C" || tempDeviceType == "EV780B")
                             {
                                 updateType = 1;
                             }
-                            else if (SelectedDeviceType == "EV784" || SelectedDeviceType == "EV785M" ||
-                                SelectedDeviceType == "EV702" || SelectedDeviceType == "EV701" ||
-                                SelectedDeviceType == "EV701A" || SelectedDeviceType == "EV782" || SelectedDeviceType == "EV782E" || SelectedDeviceType == "EV782C" ||
-                                SelectedDeviceType == "EV785A" || SelectedDeviceType == "EV785E")
+                            else if (tempDeviceType == "EV784" || tempDeviceType == "EV785M" ||
+                                tempDeviceType == "EV702" || tempDeviceType == "EV701" ||
+                                tempDeviceType == "EV701A" || tempDeviceType == "EV782" || tempDeviceType == "EV782E" || tempDeviceType == "EV782C" ||
+                                tempDeviceType == "EV785A" || tempDeviceType == "EV785E")
                             {
                                 updateType = 2;
                             }
