@@ -269,9 +269,9 @@ namespace SmartPhoneBoxApp.ViewModel
                                     {
                                         foreach (DataRow row in dt.Rows)
                                         {
-                                            // Only the first column is read, whatever column
-                                            // carries the matching header.
-                                            var line = row[0].ToString();
+                                            // Only the column carrying the matching header is
+                                            // read.
+                                            var line = row[CommonExcute.GetStringByName("houxuanci")].ToString();
                                             if (string.IsNullOrWhiteSpace(line))
                                             {
                                                 continue;
