@@ -346,6 +346,11 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             return;
                         }
+                        if (content != SelectedContactsColumn.name && ContactsColumnList.Any(t => t.name == content))
+                        {
+                            DialogWindow.ShowMessage($"{CommonExcute.GetStringByName("shuxing")} [{content}] {CommonExcute.GetStringByName("yicunzai")}", CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
+                            return;
+                        }
                         CommonExcute.WriteLog($"联系人自定义列操作 [修改] [{SelectedContactsColumn.name}] -> [{content}]");
                         if (isphonecolumn)
                         {
