@@ -831,7 +831,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                                      
                                             if (hmdType <= 0)
                                             {
-                                                hmdList.Add(item);
+                                                lock (HmdCheckShowLock)
+                                                {
+                                                    hmdList.Add(item);
+                                                }
                                             }
                                             //大黄蜂黑名单0代表正常，1代表风险号码，-1检测失败，
                                             int hmdTypeFor505 = hmdType == 1 ? 0 : (hmdType == 0 ? 1 : -1);
@@ -859,8 +862,8 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 index++;
                                                 Global.IsBusy = true;
                                                 Global.BusyIndicateMsg = string.Format("{0}({1}/{2})", CommonExcute.GetStringByName("zhengzaijianceheimingdan"), index, totalCount);
+                                                threadList.Remove(thModel);
                                             }
-                                            threadList.Remove(thModel);
                                         }));
                                         while (true)
                                         {
@@ -871,7 +874,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                             Thread.Sleep(10);
                                         }
                                         thModel.IsBackground = true;
-                                        threadList.Add(thModel);
+                                        lock (HmdCheckShowLock)
+                                        {
+                                            threadList.Add(thModel);
+                                        }
                                         thModel.Start();
                                     }
                                     while (true)
@@ -2726,16 +2732,19 @@ namespace SmartPhoneBoxApp.ViewModel
                                             dt.Rows.Remove(removeItem);
                                         }
 
-                                        SaveFileDialog fileDialog2 = new SaveFileDialog();
-                                        fileDialog2.Title = CommonExcute.GetStringByName("chongfushuju");
-                                        fileDialog2.FileName = CommonExcute.GetStringByName("chongfushuju");
-
-                                        fileDialog2.Filter = CommonExcute.GetStringByName("excelwenjian") + "|*.xls";
-                                        fileDialog2.DefaultExt = "xls";
-                                        if (fileDialog2.ShowDialog() == true)
+                                        Application.Current.Dispatcher.Invoke(new Action(() =>
                                         {
-                                            CommonExcute.DataTableToExcel(removeTable, fileDialog2.FileName);
-                                        }
+                                            SaveFileDialog fileDialog2 = new SaveFileDialog();
+                                            fileDialog2.Title = CommonExcute.GetStringByName("chongfushuju");
+                                            fileDialog2.FileName = CommonExcute.GetStringByName("chongfushuju");
+
+                                            fileDialog2.Filter = CommonExcute.GetStringByName("excelwenjian") + "|*.xls";
+                                            fileDialog2.DefaultExt = "xls";
+                                            if (fileDialog2.ShowDialog() == true)
+                                            {
+                                                CommonExcute.DataTableToExcel(removeTable, fileDialog2.FileName);
+                                            }
+                                        }));
                                     }
 
                                     //得到所有列名
@@ -3173,7 +3182,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                         Global.BusyIndicateMsg = string.Format("{0} ({1}/{2})", CommonExcute.GetStringByName("zhengzaishanchu"), index, total);
                                         Global.IndicateProgressValue = ((double)index / total);
                                         deleteIdList.Add("'" + EscapeSqlText(item["id"]) + "'");
-                                        deletePhoneList.Add("'" + EscapeSqlText(item[CommonExcute.GetStringByName("dianhua")]) + "'");
+                                        deletePhoneList.Add("'" + EscapeSqlText(item["valuephone"]) + "'");
                                         index++;
                                     }
                                     if (deleteIdList.Count == 0)
@@ -3453,7 +3462,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
-                if (selectedContacsGroup.name == "所有")
+                if (selectedContacsGroup.name == CommonExcute.GetStringByName("suoyou"))
                 {
                     return;
                 }
