@@ -317,12 +317,16 @@ namespace SmartPhoneBoxApp.ViewModel
                                 }
                                 // One IN list holds all rows, so a sheet with the same CCID twice
                                 // still deletes once and then inserts both rows.
-                                var sql = $"delete from ccidpin where ccid in ({string.Join(",", updateCcidList)})";
-                                SQLiteCommon.ExecuteSql(sql);
+                                var insertSqlList = new List<string>();
                                 foreach (DataRow dataRow in excelDataTable.Rows)
                                 {
-                                    sql = $"insert into ccidpin(ccid,pin,isenable,updatetime) values('{SqlValue(dataRow["ccid"].ToString())}','{SqlValue(dataRow["pin"].ToString())}','{SqlValue(dataRow["isenable"].ToString())}','{SqlValue(dataRow["updatetime"].ToString())}')";
-                                    SQLiteCommon.ExecuteSql(sql);
+                                    insertSqlList.Add($"insert into ccidpin(ccid,pin,isenable,updatetime) values('{SqlValue(dataRow["ccid"].ToString())}','{SqlValue(dataRow["pin"].ToString())}','{SqlValue(dataRow["isenable"].ToString())}','{SqlValue(dataRow["updatetime"].ToString())}')");
+                                }
+                                var sql = $"delete from ccidpin where ccid in ({string.Join(",", updateCcidList)})";
+                                SQLiteCommon.ExecuteSql(sql);
+                                foreach (var insertSql in insertSqlList)
+                                {
+                                    SQLiteCommon.ExecuteSql(insertSql);
                                 }
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
@@ -1644,6 +1648,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     Global.BusyIndicateMsg = CommonExcute.GetStringByName("tishi24");
                     string excuteChannelName = string.Empty;
                     bool isNewUpdate = false;
+                    bool isUpdateFailed = false;
                     for (int i = 0; i < 5; i++)
                     {
                         ProductInfo excuteProductInfo = new ProductInfo();
@@ -1706,9 +1711,14 @@ namespace SmartPhoneBoxApp.ViewModel
                                                     // at a time. mUpdateDevice clears the busy and
                                                     // updating flags in its finally.
                                                     mUpdateDevice(false, excuteProductInfo, excuteDeviceInfo, updateFileName, $" {excuteChannelName}");
+                                                    if (!lastUpdateSucceeded)
+                                                    {
+                                                        isUpdateFailed = true;
+                                                    }
                                                 }
                                                 else
                                                 {
+                                                    isUpdateFailed = true;
                                                     CommonExcute.WriteLog($"{tmpData.data.download_url} {"下载失败"}");
                                                 }
                                             }
@@ -1732,7 +1742,11 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if (isNewUpdate)
+                        if (isUpdateFailed)
+                        {
+                            DialogWindow.ShowMessage(CommonExcute.GetStringByName("shengjishibai"), CommonExcute.GetStringByName("cuowu"), System.Windows.MessageBoxButton.OK, MessageType.Error);
+                        }
+                        else if (isNewUpdate)
                         {
                             DialogWindow.ShowMessage(CommonExcute.GetStringByName("shengjichenggong"), CommonExcute.GetStringByName("tishi"));
                         }
@@ -2232,7 +2246,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             }
                             if (Global.IsDeviceConnected)
                             {
-                                if (string.IsNullOrWhiteSpace(this.SelectFileName) && !File.Exists(this.SelectFileName))
+                                if (string.IsNullOrWhiteSpace(this.SelectFileName) && !File.Exists(this.SelectFileName) && !isDownloading)
                                 {
                                     var tmpUrl = CommonExcute.GetUrlByDeviceType(Global.DeviceInfo.deviceType.ToString());
                                     if (!string.IsNullOrWhiteSpace(tmpUrl))
@@ -3000,6 +3014,7 @@ namespace SmartPhoneBoxApp.ViewModel
         /// </summary>
         private void Download()
         {
+            isDownloading = true;
             Task.Factory.StartNew(() =>
             {
                 try
@@ -3019,9 +3034,9 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     // Type 0 downloads from the stored URL and checks the MD5. Type 1 fetches the
                     // named OSS object and does no MD5 check.
-                    if (updateModel.DownloadType == 0)
+                    if (updateModel == null || updateModel.DownloadType == 0)
                     {
-                        var tmp = CommonExcute.Download(updateModel.DownloadUrl, updatePath, FileMD5Hash);
+                        var tmp = CommonExcute.Download(updateModel == null ? download_url : updateModel.DownloadUrl, updatePath, FileMD5Hash);
                         if (!string.IsNullOrWhiteSpace(tmp))
                         {
                             UpdateContent = CommonExcute.GetStringByName("xiazaiwancheng");
@@ -3046,6 +3061,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 }
                 finally
                 {
+                    isDownloading = false;
                     Global.IsBusy = false;
                 }
             });
@@ -3162,6 +3178,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             try
             {
+                lastUpdateSucceeded = false;
                 Global.IsBusy = true;
                 Global.BusyIndicateMsg = $"{CommonExcute.GetStringByName("zhengzaishengji")}{diyMsg}";
                 if (excuteDeviceInfo == null)
@@ -3379,7 +3396,8 @@ namespace SmartPhoneBoxApp.ViewModel
                                         }
                                         else
                                         {
-                                            isContinue = true;
+                                            maxCount += 1;
+                                            isContinue = maxCount < 100;
                                         }
                                         isUpdateSeccuess = isContinue;
                                     }
@@ -3390,6 +3408,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         ISPSDK.ClosePort();
                         if (isUpdateSeccuess)
                         {
+                            lastUpdateSucceeded = true;
                             if (isShow)
                             {
                                 Application.Current.Dispatcher.Invoke(() =>
@@ -3503,6 +3522,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     if (isEnd)
                     {
+                        lastUpdateSucceeded = true;
                         if (isShow)
                         {
                             Application.Current.Dispatcher.Invoke(() =>
@@ -3529,6 +3549,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     CommonExcute.WriteLog($"Send Update784_Multi({Global.DeviceInfo?.deviceName})");
                     bool st2 = SmartPhoneBoxSDK.Update784_Multi(Global.DeviceInfo?.deviceName, excuteSelectFileName);
                     CommonExcute.WriteLog("Return Update784_Multi " + st2);
+                    lastUpdateSucceeded = st2;
                     if (isShow)
                     {
                         if (st2)
@@ -4524,6 +4545,10 @@ namespace SmartPhoneBoxApp.ViewModel
         private int autoUpdateCount = 0;
 
         private bool AutoUpdateIsRun = false;
+
+        private bool isDownloading = false;
+
+        private bool lastUpdateSucceeded = false;
 
         private bool mc1DownloadEnable = false;
 
