@@ -605,7 +605,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             bool isToNext = false;
                             //如果设定时间等于设置时间 切换分组
-                            if ((DateTime.Now - currPollGroupModel.StartDateTime).Minutes >= Global.LANClientPara.pollgrouptime)
+                            if ((DateTime.Now - currPollGroupModel.StartDateTime).TotalMinutes >= Global.LANClientPara.pollgrouptime)
                             {
                                 isToNext = true;
                             }
@@ -2120,7 +2120,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                                                         // Other contacts holding the same first number are
                                                                         // removed before this poi's contact takes it.
-                                                                        sql = $"delete from contactsinfo where phone = '{EscapeSql(phone0)}'&& poi<>'{EscapeSql(poi)}'";
+                                                                        sql = $"delete from contactsinfo where phone = '{EscapeSql(phone0)}' and poi<>'{EscapeSql(poi)}'";
                                                                         if (Global.ProgramType != PType.SingleProgram)
                                                                         {
                                                                             Global.LanDBCommon.ExecuteSql(sql);
