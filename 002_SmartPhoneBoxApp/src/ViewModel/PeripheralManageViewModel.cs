@@ -151,6 +151,8 @@ namespace SmartPhoneBoxApp.ViewModel
                         string simCBName = dg._viewModel.SelectedSIMCBName.deviceName;
                         string devName = dg._viewModel.SelectedDeviceName.deviceName;
 
+                        SIMCBBindingList.Remove(SelectedSIMCBBinding);  // 移除正在编辑的原有数据
+
                         // 检查是否存在相同的simCBName
                         for (int i = 0; i < SIMCBBindingList.Count;)
                         {
