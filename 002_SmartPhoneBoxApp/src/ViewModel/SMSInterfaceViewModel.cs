@@ -238,7 +238,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // the stored spelling. This keeps a conversation together when the same
                         // number was saved with and without a prefix. Only the first matching row
                         // is taken.
-                        if (this.Phone.Length > 10)
+                        if (this.Phone.Length >= 10)
                         {
                             string phone10 = this.Phone.Substring(this.Phone.Length - 10, 10);
                             string selectsql = string.Format("select phone from smstable where phone like '%{0}'", SqlEscape(phone10));
@@ -357,7 +357,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                         this.IsBusy = false;
                                         // The list is rebuilt from the database, so the deleted
                                         // bubble disappears.
-                                        this.Init();
+                                        Task.Factory.StartNew(new Action(() => this.Init()));
                                     }
                                 };
                                 copyContentMenu.Items.Add(copyContentItemDelete);
@@ -368,8 +368,8 @@ namespace SmartPhoneBoxApp.ViewModel
                                     copyContentItemResend.Header = CommonExcute.GetStringByName("chongxinfasong");
                                     copyContentItemResend.Click += (object o, RoutedEventArgs s) =>
                                     {
-                                        sql = string.Format("delete from smstable where id = '{0}'", item.id);
-                                        resultnum = Global.ProgramType == PType.InNetwork ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                        // The failed row is removed by Send once the device checks pass.
+                                        this.resendId = item.id;
                                         // Passing the text explicitly makes Send leave the input
                                         // box untouched.
                                         this.Send(item.content);
@@ -499,6 +499,8 @@ namespace SmartPhoneBoxApp.ViewModel
 
         private readonly object sendlock = new object();
 
+        private int? resendId = null;
+
         /// <summary>
         /// SQL 字符串转义
         /// </summary>
@@ -518,6 +520,8 @@ namespace SmartPhoneBoxApp.ViewModel
         private void Send(string smsContent = "")
         {
             string sendText = string.IsNullOrWhiteSpace(smsContent) ? this.Content : smsContent;
+            int? deleteId = this.resendId;
+            this.resendId = null;
             if (string.IsNullOrWhiteSpace(sendText))
                 return;
             Task.Factory.StartNew(new Action(() =>
@@ -554,6 +558,18 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                         // CheckDeviceEnable gets the final say before anything is stored or sent.
                         if (!CommonExcute.CheckDeviceEnable(sendDeviceInfo, true)) return;
+                        if (deleteId.HasValue)
+                        {
+                            string deletesql = string.Format("delete from smstable where id = '{0}'", deleteId.Value);
+                            if (Global.ProgramType == PType.InNetwork)
+                            {
+                                SQLiteCommon.ExecuteSql(deletesql);
+                            }
+                            else
+                            {
+                                Global.LanDBCommon.ExecuteSql(deletesql);
+                            }
+                        }
                         bool result = false;
                         DateTime dt = default(DateTime);
                         // The whole store, send and result sequence holds SDKLock, so sends on
