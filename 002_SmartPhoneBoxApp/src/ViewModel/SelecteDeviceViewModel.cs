@@ -86,7 +86,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     // Runs even when the dialog is cancelled, rebuilding every row from the
                     // globals.
-                    Init(tempDeviceList);
+                    Init(string.Join(",", SelectDeviceList.Where(t => t.IsCheck).Select(t => t.DeviceName)));
                 }     
                
             }
@@ -98,7 +98,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
         public void Init(string DeviceList)
         {
-            // Remembered so Edit can rebuild the list with the same ticks after a prefix change.
+            // The selection string the list was last built from; Edit rebuilds from the current ticks.
             tempDeviceList = DeviceList;
             List<SelectDeviceModel> templist = new List<SelectDeviceModel>();
             foreach (DeviceInfo item in Global.DeviceList)
