@@ -379,10 +379,13 @@ namespace SmartPhoneBoxApp.ViewModel
                         IntPtr switch_ptr = IntPtr.Zero;
                         bool result2 = false;
                         //声音设置
-                        CommonExcute.WriteLog($"Send GetSwitchStatus_Multi({Global.DeviceInfo.deviceName},IntPtr)");
-                        // Unlike the other device calls, this one is made without taking SDKLock.
-                        result2 = SmartPhoneBoxSDK.GetSwitchStatus_Multi(Global.DeviceInfo.deviceName, ref switch_ptr);
-                        CommonExcute.WriteLog($"Return GetSwitchStatus_Multi " + result2);
+                        lock (RealTimeState.SDKLock)
+                        {
+                            CommonExcute.WriteLog($"Send GetSwitchStatus_Multi({Global.DeviceInfo.deviceName},IntPtr)");
+                            // Like the other device calls, this one is made under SDKLock.
+                            result2 = SmartPhoneBoxSDK.GetSwitchStatus_Multi(Global.DeviceInfo.deviceName, ref switch_ptr);
+                            CommonExcute.WriteLog($"Return GetSwitchStatus_Multi " + result2);
+                        }
                         if (result2)
                         {
                             setting.AppendLine($"声音开关");
@@ -454,7 +457,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     // Removes duplicates such as a user picking a file already collected, which
                     // would otherwise make AddFile throw on a repeated entry name.
-                    logSaveList = logSaveList.Distinct().ToList();
+                    logSaveList = logSaveList.GroupBy(f => Path.GetFileName(f), StringComparer.OrdinalIgnoreCase).Select(g => g.First()).ToList();
                     using (ZipFile zip = new ZipFile())
                     {
                         // All entries go under one folder named by the current time, so file
