@@ -195,10 +195,14 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                         System.Data.DataTable dt = Global.ProgramType == PType.Default ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         // If no contact matches, or the first match was created on the phone,
-                        // Phone is never assigned here and keeps its previous value.
+                        // Phone shows the plain number.
                         if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["smartphoneisowncreate"].ToString().ToLower() == "false")
                         {
                             this.Phone = CommonExcute.GetHideNumber(value);
+                        }
+                        else
+                        {
+                            this.Phone = value;
                         }
                     }
                     else
