@@ -557,6 +557,7 @@ namespace SmartPhoneBoxApp.Common
                                     List<string> waveInDeviceNames = new List<string>();
                                     for (int i = 0; i < 5; i++)
                                     {
+                                        waveInDeviceNames.Clear();
                                         for (int device = 0; device < WaveIn.DeviceCount; device++)
                                         {
                                             var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -647,6 +648,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -695,9 +697,8 @@ namespace SmartPhoneBoxApp.Common
 
                                         }
                                     };
-                                    // The run state is set before the socket connects, so
-                                    // AIRunEnable is true in this branch even if the connection
-                                    // fails.
+                                    // The run state is set before the socket connects;
+                                    // AIRunEnable is cleared again below if the connection fails.
                                     excuteDeviceInfo.AIRunEnable = true;
                                     excuteDeviceInfo.AIDialogResult = string.Empty;
                                     excuteDeviceInfo.UnRecordLogList = new List<UnRecordLogModel>();
@@ -765,6 +766,7 @@ namespace SmartPhoneBoxApp.Common
                                     else
                                     {
                                         CommonExcute.WriteLog("百度语音识别启动失败");
+                                        excuteDeviceInfo.AIRunEnable = false;
                                     }
                                 }
                                 else
@@ -777,6 +779,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -991,6 +994,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -1298,6 +1302,8 @@ namespace SmartPhoneBoxApp.Common
                                         }
                                         else
                                         {
+                                            excuteDeviceInfo.WaveInEventAI.Dispose();
+                                            excuteDeviceInfo.WaveInEventAI = null;
                                             CommonExcute.WriteLog(string.Format("[{0}]语音识别启动失败,AppKey无效", excuteDeviceInfo.deviceName));
                                             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                                             {
@@ -1446,6 +1452,7 @@ namespace SmartPhoneBoxApp.Common
                                     List<string> waveInDeviceNames = new List<string>();
                                     for (int i = 0; i < 5; i++)
                                     {
+                                        waveInDeviceNames.Clear();
                                         for (int device = 0; device < WaveIn.DeviceCount; device++)
                                         {
                                             var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -1527,6 +1534,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -1575,8 +1583,8 @@ namespace SmartPhoneBoxApp.Common
 
                                         }
                                     };
-                                    // Set before connecting, so AIRunEnable stays true even if all
-                                    // connection attempts fail. This signed request has no
+                                    // Set before connecting; AIRunEnable is cleared again below
+                                    // when all connection attempts fail. This signed request has no
                                     // noise_threshold, unlike the account path.
                                     excuteDeviceInfo.AIRunEnable = true;
                                     bool txIsCheck = false;
@@ -1683,6 +1691,7 @@ namespace SmartPhoneBoxApp.Common
                                     else
                                     {
                                         CommonExcute.WriteLog(string.Format("[{0}]语音识别启动失败", excuteDeviceInfo.deviceName));
+                                        excuteDeviceInfo.AIRunEnable = false;
                                     }
                                 }
                                 else
@@ -1695,6 +1704,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -1792,6 +1802,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
@@ -1882,6 +1893,7 @@ namespace SmartPhoneBoxApp.Common
                                 List<string> waveInDeviceNames = new List<string>();
                                 for (int i = 0; i < 5; i++)
                                 {
+                                    waveInDeviceNames.Clear();
                                     for (int device = 0; device < WaveIn.DeviceCount; device++)
                                     {
                                         var tmpWaveIn = WaveIn.GetCapabilities(device);
