@@ -608,11 +608,14 @@ namespace SmartPhoneBoxApp.Common
                                 {
                                     atCommand = $@"AT+MODODR={NetTypeSettingValue}";
                                 }
-                                CommonExcute.WriteLog($"ExcuteAtCommand_Multi({item.deviceName},{atCommand})");
-                                var ptrData = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(item.deviceName, atCommand);
-                                var result = Marshal.PtrToStringAnsi(ptrData);
-                                SmartPhoneBoxSDK.Free(ptrData);
-                                CommonExcute.WriteLog($"Return ExcuteAtCommand_Multi [{result}]");
+                                lock (RealTimeState.SDKLock)
+                                {
+                                    CommonExcute.WriteLog($"ExcuteAtCommand_Multi({item.deviceName},{atCommand})");
+                                    var ptrData = SmartPhoneBoxSDK.ExcuteAtCommand_Multi(item.deviceName, atCommand);
+                                    var result = Marshal.PtrToStringAnsi(ptrData);
+                                    SmartPhoneBoxSDK.Free(ptrData);
+                                    CommonExcute.WriteLog($"Return ExcuteAtCommand_Multi [{result}]");
+                                }
                             }
 
                             if (string.IsNullOrWhiteSpace(item.OperatorType) || string.IsNullOrWhiteSpace(item.NetType))
