@@ -38,6 +38,14 @@ namespace SmartPhoneBox.Tests
         }
 
         [Fact]
+        public void PeripheralCopy_KeepsTheMultiCBSetting()
+        {
+            var copy = new PeripheralModel(new PeripheralModel() { usemulticbenable = true, remark = "C8" });
+            Assert.True(copy.usemulticbenable);
+            Assert.Equal("C8", copy.remark);
+        }
+
+        [Fact]
         public void CheckSQLiteDB_BringsAnOldFileUpToDate()
         {
             lock (typeof(Config))
