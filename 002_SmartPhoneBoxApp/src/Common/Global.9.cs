@@ -145,8 +145,11 @@ namespace SmartPhoneBoxApp.Common
                             if (File.Exists(playFile))
                             {
                                 excuteDeviceInfo.AudioFileReaderLocal = new AudioFileReader(playFile);
+                                AudioFileReader startReader = excuteDeviceInfo.AudioFileReaderLocal;
                                 Application.Current.Dispatcher.Invoke(() =>
                                 {
+                                    //已结束播放则不再启动定时器
+                                    if (excuteDeviceInfo.AudioFileReaderLocal != startReader) return;
                                     excuteDeviceInfo.LocalPlayAudioTimer = new System.Windows.Threading.DispatcherTimer();
                                     excuteDeviceInfo.LocalPlayAudioTimer.Tick += (s, a) =>
                                     {
@@ -213,13 +216,17 @@ namespace SmartPhoneBoxApp.Common
                     //语音
                     CommonExcute.WriteLog($"[{excuteDeviceInfo.deviceName}] 播放人工铃声结束");
                     //关闭音频定时器
+                    AudioFileReader stoppedReader = null;
                     Application.Current.Dispatcher.Invoke(() =>
                     {
                         excuteDeviceInfo.LocalPlayAudioTimer?.Stop();
+                        stoppedReader = excuteDeviceInfo.AudioFileReaderLocal;
+                        excuteDeviceInfo.AudioFileReaderLocal = null;
                     });
                     //播放声音设备
                     excuteDeviceInfo.WaveOutLocal?.Stop();
                     excuteDeviceInfo.WaveOutLocal = null;
+                    stoppedReader?.Dispose();
                     excuteDeviceInfo.AudioFileReaderLocal?.Dispose();
                     excuteDeviceInfo.AudioFileReaderLocal = null;
                     //接到线路
