@@ -150,9 +150,12 @@ namespace SmartPhoneBoxApp.Common
                                 {
                                     //已结束播放则不再启动定时器
                                     if (excuteDeviceInfo.AudioFileReaderLocal != startReader) return;
+                                    TimeSpan playInterval = startReader.TotalTime;
                                     excuteDeviceInfo.LocalPlayAudioTimer = new System.Windows.Threading.DispatcherTimer();
                                     excuteDeviceInfo.LocalPlayAudioTimer.Tick += (s, a) =>
                                     {
+                                        //首次立即播放，之后按铃声时长重复
+                                        ((System.Windows.Threading.DispatcherTimer)s).Interval = playInterval;
                                         Task.Factory.StartNew(() =>
                                         {
                                             try
@@ -172,7 +175,6 @@ namespace SmartPhoneBoxApp.Common
                                         });
                                     };
                                     excuteDeviceInfo.LocalPlayAudioTimer.Start();
-                                    excuteDeviceInfo.LocalPlayAudioTimer.Interval = excuteDeviceInfo.AudioFileReaderLocal.TotalTime;
                                 });
                             }
                             else
@@ -311,9 +313,12 @@ namespace SmartPhoneBoxApp.Common
                                 {
                                     //已结束播放则不再启动定时器
                                     if (excuteDeviceInfo.AudioFileReaderLocal != startReader) return;
+                                    TimeSpan playInterval = startReader.TotalTime;
                                     excuteDeviceInfo.LocalPlayAudioTimer = new System.Windows.Threading.DispatcherTimer();
                                     excuteDeviceInfo.LocalPlayAudioTimer.Tick += (s, a) =>
                                     {
+                                        //首次立即播放，之后按铃声时长重复
+                                        ((System.Windows.Threading.DispatcherTimer)s).Interval = playInterval;
                                         Task.Factory.StartNew(() =>
                                         {
                                             try
@@ -333,7 +338,6 @@ namespace SmartPhoneBoxApp.Common
                                         });
                                     };
                                     excuteDeviceInfo.LocalPlayAudioTimer.Start();
-                                    excuteDeviceInfo.LocalPlayAudioTimer.Interval = excuteDeviceInfo.AudioFileReaderLocal.TotalTime;
                                 });
                             }
                             else
