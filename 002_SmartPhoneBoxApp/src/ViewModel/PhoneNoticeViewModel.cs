@@ -170,9 +170,12 @@ namespace SmartPhoneBoxApp.ViewModel
                         Application.Current.Dispatcher.Invoke(() =>
                         {
                             excuteDeviceInfo.AudioFileReaderOpposite = new AudioFileReader(playFile);
+                            TimeSpan playInterval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
                             excuteDeviceInfo.IVRPlayAudioTimer = new DispatcherTimer();
                             excuteDeviceInfo.IVRPlayAudioTimer.Tick += (s, a) =>
                             {
+                                //首次立即播放，之后按文件时长加3秒重复
+                                ((DispatcherTimer)s).Interval = playInterval;
                                 Task.Factory.StartNew(() =>
                                 {
                                     try
@@ -194,7 +197,6 @@ namespace SmartPhoneBoxApp.ViewModel
                                 });
                             };
                             excuteDeviceInfo.IVRPlayAudioTimer.Start();
-                            excuteDeviceInfo.IVRPlayAudioTimer.Interval = excuteDeviceInfo.AudioFileReaderOpposite.TotalTime + new TimeSpan(0, 0, 3);
                             this.SaveAudioEnable = true;
                         });
 
