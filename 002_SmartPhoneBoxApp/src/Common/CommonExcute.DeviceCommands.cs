@@ -798,7 +798,7 @@ namespace SmartPhoneBoxApp.Common
 
         #endregion
 
-        #region 本地 WebSocket 服务指令（ServerExcute.2.cs）
+        #region 本地 WebSocket 服务指令（ServerExcute.Commands.cs）
 
         public static void GetDeviceFulInfo(WebSocketEcho clientApp, ClientResult clientResult) => ServerExcute.GetDeviceFulInfo(clientApp, clientResult);
 

@@ -350,7 +350,7 @@ CREATE TABLE IF NOT EXISTS `yxuploadstate` (
 ) DEFAULT CHARSET=utf8mb4;
 
 -- LAN client settings: LoginViewModel/HomeViewModel take the first row, and without one LAN mode
--- refuses to dial (Global.11 reads it unchecked). One row with every option off.
+-- refuses to dial (Global.StartupAndListeners.cs reads it unchecked). One row with every option off.
 INSERT INTO `clientpara` (`pollenable`, `pollwaittime`, `pollcount`, `simpinenable`, `simpin`, `pollgroupenable`,
   `pollgroupcount`, `pollgrouptime`, `mc41allconnectcantcallenable`)
   SELECT 0, 30, 1, 0, '', 0, 0, 0, 0 FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM `clientpara`);
