@@ -428,7 +428,7 @@ namespace SmartPhoneBoxApp.Common
                         querySQL += $" and userid = {Global.LoginUser.ID}";
                     }
 
-                    dt = Global.ProgramType == PType.SINGLE ? SQLiteCommon.GetDataTableBySql(querySQL) : Global.LanDBCommon.GetDataTable(querySQL);
+                    dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(querySQL) : Global.LanDBCommon.GetDataTable(querySQL);
                     foreach (DataRow dr in dt.Rows)
                     {
                         SyncCallRecordModel model = new SyncCallRecordModel();

@@ -94,7 +94,7 @@ namespace SmartPhoneBoxApp.Common
                                 sql = string.Format("insert into smstable(phone,content,datetime,type,ischeck,`index`,userid,devicename,ccid) values('{0}','{1}','{2}','{3}',{4},{5},{6},'{7}','{8}')", _reciveNumber.Replace("'", "''"), Content.Replace("'", "''"), date.ToString("yyyy-MM-dd HH:mm:ss"), "3", false, 0, Global.LoginUser.ID, excuteDeviceInfo.deviceName, excuteDeviceInfo.CCID);
                             }
 
-                            if ((Global.ProgramType == PType.MDB ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql)) == 0)
+                            if ((Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql)) == 0)
                             {
                                 WriteLog(string.Format("sql error sql = [{0}]", sql));
                             }
@@ -124,7 +124,7 @@ namespace SmartPhoneBoxApp.Common
                                 });
                                 //更新短信发送结果 已发送
                                 sql = string.Format("update smstable set type = '1' where phone = '{0}' and datetime = '{1}'", _reciveNumber.Replace("'", "''"), date.ToString("yyyy-MM-dd HH:mm:ss"));
-                                if (Global.ProgramType != PType.MDB)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -142,7 +142,7 @@ namespace SmartPhoneBoxApp.Common
                                 SMSManageViewModel.RefreshLocal = true;
                                 //更新短信发送结果 发送失败
                                 sql = string.Format("update smstable set type = '4' where phone = '{0}' and datetime = '{1}'", _reciveNumber.Replace("'", "''"), date.ToString("yyyy-MM-dd HH:mm:ss"));
-                                if (Global.ProgramType != PType.MDB)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -453,7 +453,7 @@ namespace SmartPhoneBoxApp.Common
                     {
                         sql = string.Format("select count(*) from calllog where userid = {0}", Global.LoginUser.ID);
                     }
-                    Global.CallTotalCount = Convert.ToInt32((Global.ProgramType == PType.MDB ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql)).Rows[0][0]);
+                    Global.CallTotalCount = Convert.ToInt32((Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql)).Rows[0][0]);
                 }
                 catch (Exception ex)
                 {
@@ -506,7 +506,7 @@ namespace SmartPhoneBoxApp.Common
                     sql = string.Format("select a.*,b.name,b.smartphoneisowncreate from callnumber a left join contactsinfo b on (a.number = b.phone {1}) and b.userid = {0} where a.userid = {0} and a.iscall = '0' order by iscall limit 0,40", Global.LoginUser.ID, phoneList.Count > 0 ? (" or " + string.Join(" or ", phoneList)) : "");
                 }
 
-                DataTable dt = Global.ProgramType == PType.MDB ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                 ObservableCollection<CallNumber> callNumberList = new ObservableCollection<CallNumber>();
                 foreach (DataRow dr in dt.Rows)
@@ -544,7 +544,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     sql = string.Format("select count(*) from callnumber where userid = {0}", Global.LoginUser.ID);
                 }
-                dt = Global.ProgramType == PType.MDB ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 Global.CallNumberList = _callNumberList;
                 Global.CallNumberTotalCount = Convert.ToInt32(dt.Rows[0][0]);
                 sql = "select count(*) from callnumber where iscall = '1'";
@@ -552,7 +552,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     sql = string.Format("select count(*) from callnumber where userid = {0} and iscall = '1'", Global.LoginUser.ID);
                 }
-                dt = Global.ProgramType == PType.MDB ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 Global.CallNumberAlreadyDialCount = Convert.ToInt32(dt.Rows[0][0]);
                 Global.CallNumberNotDialCount = Global.CallNumberTotalCount - Global.CallNumberAlreadyDialCount;
                 sql = string.Format("select count(*) from callnumber where hmdtype='1' or hmdtype ='-1'");
@@ -560,7 +560,7 @@ namespace SmartPhoneBoxApp.Common
                 {
                     sql = string.Format("select count(*) from callnumber where userid = {0} and (hmdtype='1' or hmdtype ='-1')", Global.LoginUser.ID);
                 }
-                dt = Global.ProgramType == PType.MDB ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 Global.HmdCount = Convert.ToInt32(dt.Rows[0][0]);
                 #endregion
             }

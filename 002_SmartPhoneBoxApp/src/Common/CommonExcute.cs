@@ -942,7 +942,7 @@ namespace SmartPhoneBoxApp.Common
                 string sql = string.Format("select * from phonecolumns where columnname in(select name from contactscolumn)");
                 // In one mode the local SQLite file is read, otherwise the LAN database. Only
                 // phone columns that also exist in contactscolumn are returned.
-                DataTable dt = Global.ProgramType == ProgramType.一体机 ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow row in dt.Rows)

@@ -145,7 +145,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 控制用户账户显示状态
         /// </summary>
-        public static Visibility IsShowUser { get { if (ProgramType != PType.EDITION1) return Visibility.Visible; else return Visibility.Collapsed; } }
+        public static Visibility IsShowUser { get { if (ProgramType != PType.Local) return Visibility.Visible; else return Visibility.Collapsed; } }
 
         /// <summary>
         /// 记录当前软件占单机还是网络版
@@ -476,7 +476,7 @@ namespace SmartPhoneBoxApp.Common
 
                     string sql = $"select * from contactsinfo where (phone = '{safePhone}' {(ww.Count > 0 ? " or " + string.Join(" or ", ww) : "")})";
                     if (!IsAdmin) { sql = $"select * from contactsinfo where (phone = '{safePhone}' {(ww.Count > 0 ? " or " + string.Join(" or ", ww) : "")}) and (userid={LoginUser.ID} {(!string.IsNullOrWhiteSpace(UserMember) ? " or " + UserMember : "")})"; }
-                    var dt = ProgramType == PType.EDITION1 ? SQLiteCommon.GetDataTableBySql(sql) : LanDBCommon.GetDataTable(sql);
+                    var dt = ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : LanDBCommon.GetDataTable(sql);
                     if (dt != null && dt.Rows.Count > 0 && !IsAdmin && !IsLookHideNumber && dt.Rows[0]["smartphoneisowncreate"].ToString().ToLower() == "false")
                     {
                         return GetHideNumber(temp);
@@ -626,7 +626,7 @@ namespace SmartPhoneBoxApp.Common
 
         #endregion 语言
 
-        public static string TitleString { get { return $"{(ConfigInfo.IsWebsocketVersion == true ? GetStringByName("dianhuazhushou") : GetStringByName("dianhuaguanlixitong"))}  {Assembly.GetExecutingAssembly().GetName().Version.ToString()}  {(ConfigInfo.IsWebsocketVersion == false ? (ProgramType == PType.EDITION1 ? GetStringByName("danjiban") : GetStringByName("wangluoban") + $" - {LoginUser.UserName}") : "")}"; } }
+        public static string TitleString { get { return $"{(ConfigInfo.IsWebsocketVersion == true ? GetStringByName("dianhuazhushou") : GetStringByName("dianhuaguanlixitong"))}  {Assembly.GetExecutingAssembly().GetName().Version.ToString()}  {(ConfigInfo.IsWebsocketVersion == false ? (ProgramType == PType.Local ? GetStringByName("danjiban") : GetStringByName("wangluoban") + $" - {LoginUser.UserName}") : "")}"; } }
 
         public static ObservableCollection<DeviceInfo> DeviceList
         {

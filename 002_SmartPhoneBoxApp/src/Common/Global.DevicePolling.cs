@@ -502,9 +502,9 @@ namespace SmartPhoneBoxApp.Common
 
                     List<HmdManageModel> allHmdManageListTemp = new List<HmdManageModel>();
                     string sql = string.Format("select * from hmdmanage ");
-                    // ProgramType 0 reads the local SQLite file. Any other value reads through
+                    // ProgramType Local reads the local SQLite file. Any other value reads through
                     // LanDBCommon.
-                    DataTable dt = (ProgramType == 0 ? SQLiteCommon.GetDataTableBySql(sql) : LanDBCommon.GetDataTable(sql));
+                    DataTable dt = (ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : LanDBCommon.GetDataTable(sql));
                     foreach (DataRow row in dt.Rows)
                     {
                         HmdManageModel model = new HmdManageModel();

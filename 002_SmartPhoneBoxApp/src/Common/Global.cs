@@ -783,10 +783,10 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				// ProgramType 0 grants every permission without a logged-in user. Any other type
+				// ProgramType Local grants every permission without a logged-in user. Any other type
 				// reads the flag from UserAction, and a null UserAction means denied. The
 				// permission properties below follow the same pattern, except where noted.
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -802,7 +802,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -835,8 +835,8 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				// Unlike most permissions, contact return is denied under ProgramType 0.
-				if (ProgramType != 0)
+				// Unlike most permissions, contact return is denied under ProgramType Local.
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -852,7 +852,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -868,7 +868,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -884,7 +884,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -900,7 +900,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -916,7 +916,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -932,7 +932,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -948,7 +948,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -964,7 +964,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -980,7 +980,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -996,7 +996,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1012,7 +1012,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1028,7 +1028,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1044,7 +1044,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1060,7 +1060,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1076,7 +1076,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1092,7 +1092,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1108,7 +1108,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1124,7 +1124,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1140,7 +1140,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1156,7 +1156,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1172,7 +1172,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1188,7 +1188,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1204,7 +1204,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1220,7 +1220,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1236,7 +1236,7 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
@@ -1252,11 +1252,11 @@ namespace SmartPhoneBoxApp.Common
 		{
 			get
 			{
-				if (ProgramType != 0)
+				if (ProgramType != PType.Local)
 				{
 					if (UserAction != null)
 					{
-						// Admins always pass this check, and ProgramType 0 is denied.
+						// Admins always pass this check, and ProgramType Local is denied.
 						return UserAction.IsFP || UserAction.IsAdmin;
 					}
 					return false;

@@ -23,7 +23,7 @@ namespace SmartPhoneBoxApp.View
             {
                 List<ContactsGroup> list = new List<ContactsGroup>();
                 string sql = "select * from contactsgroup";
-                DataTable dt = (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                DataTable dt = (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 foreach (DataRow item in dt.Rows)
                 {
                     // 负 id 的分组不可选，"all" 显示为本地化名称

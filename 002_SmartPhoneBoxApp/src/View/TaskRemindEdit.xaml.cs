@@ -71,7 +71,7 @@ namespace SmartPhoneBoxApp.View
                         sql = $"select * from contactsinfo where (phone = '{safePhone}' {(oList.Count > 0 ? " or " + string.Join(" or ", oList) : "")}) " +
                             $"and (userid={Global.LoginUser.ID} {(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                     }
-                    DataTable dt = Global.ProgramType == PType.INDIVIDUAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                     // Only the first matching contact is checked; a contact not created by this
                     // user has its number shown hidden.

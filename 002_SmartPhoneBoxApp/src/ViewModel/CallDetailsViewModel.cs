@@ -111,7 +111,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // answer time, with no separator. For example, number "8001" and answer
                         // time "10:05:00" give the key "800110:05:00".
                         string sql = string.Format("select * from aianswerinfo where aianswerid = '{0}'", EscapeSqlValue(SelectedCallLog.number + SelectedCallLog.answertime));
-                        System.Data.DataTable dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql((string)sql) : Global.LanDBCommon.GetDataTable(sql);
+                        System.Data.DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql((string)sql) : Global.LanDBCommon.GetDataTable(sql);
                         if (dt != null && dt.Rows.Count > 0)
                         {
                             List<AIAnswerInfoModel> aiAnswerInfoList = new List<AIAnswerInfoModel>();
@@ -292,7 +292,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
 
                         string sql = string.Format("select * from aianswerinfo where aianswerid = '{0}'", EscapeSqlValue(SelectedCallLog.number + SelectedCallLog.answertime));
-                        System.Data.DataTable dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql((string)sql) : Global.LanDBCommon.GetDataTable(sql);
+                        System.Data.DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql((string)sql) : Global.LanDBCommon.GetDataTable(sql);
                         if (dt != null && dt.Rows.Count > 0)
                         {
                             List<AIAnswerInfoModel> aiAnswerInfoList = new List<AIAnswerInfoModel>();
@@ -376,7 +376,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     string playFileName = string.Format(@"{0}\{1}", Global.ConfigInfo.RecordPath, SelectedCallLog.recordpath);
                     string sql = string.Format("select result from recordchangestring where recordfile = '{0}'", EscapeSqlValue(SelectedCallLog.recordpath));
-                    System.Data.DataTable dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    System.Data.DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     // A missing row, or a row with a blank result, counts as "not converted yet".
                     if (dt == null || dt.Rows.Count == 0 || string.IsNullOrWhiteSpace(dt.Rows[0][0].ToString()))
                     {
@@ -437,7 +437,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 {
                                                     //保存到数据库
                                                     sql = string.Format("insert into recordchangestring(recordfile,result) values('{0}','{1}')", EscapeSqlValue(SelectedCallLog.recordpath), EscapeSqlValue(msg));
-                                                    insertCount = Global.ProgramType == PType.LOCAL ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                                    insertCount = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                                                     Application.Current.Dispatcher.Invoke(delegate ()
                                                     {
                                                         msgShow = new RecordChangeString(msg, "") { Owner = Application.Current.MainWindow };
@@ -506,7 +506,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                         {
                                                             //保存到数据库
                                                             sql = string.Format("insert into recordchangestring(recordfile,result) values('{0}','{1}')", EscapeSqlValue(SelectedCallLog.recordpath), EscapeSqlValue(msg));
-                                                            insertCount = Global.ProgramType == PType.LOCAL ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                                            insertCount = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                                                             Application.Current.Dispatcher.Invoke(delegate ()
                                                             {
                                                                 msgShow = new RecordChangeString(msg, "") { Owner = Application.Current.MainWindow };
@@ -902,7 +902,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     var sql = string.Format("select * from contactsinfo where (phone = '{0}' {1})", EscapeSqlValue(value), whereList.Count > 0 ? " or " + string.Join(" or ", whereList) : "");
 
-                    var dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    var dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         value = dt.Rows[0]["phone"].ToString();
@@ -1034,12 +1034,12 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             // Picks the most recent call log row for the number by the highest id.
                             sql = string.Format("SELECT id FROM calllog WHERE number = '{0}' ORDER BY id DESC LIMIT 0,1", EscapeSqlValue(ValuePhone));
-                            dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                            dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                             if (dt != null && dt.Rows.Count > 0)
                             {
                                 int maxId = Convert.ToInt32(dt.Rows[0][0]);
                                 sql = string.Format("update calllog set remark = '{0}' where id = {1}", EscapeSqlValue(CallRemark), maxId);
-                                if (Global.ProgramType != PType.LOCAL)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -1088,7 +1088,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             //验证电话号码是否存在
                             sql = string.Format("select count(*) from contactsinfo where phone = '{0}'", EscapeSqlValue(Phone));
-                            var count = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql).Rows[0][0].ToString() : Global.LanDBCommon.GetDataTable(sql).Rows[0][0].ToString();
+                            var count = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql).Rows[0][0].ToString() : Global.LanDBCommon.GetDataTable(sql).Rows[0][0].ToString();
                             if (count == "0")
                             {
                                 // For the insert every value is wrapped in quotes, including the
@@ -1109,7 +1109,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 keyList.Add("importdatetime");
                                 valueList.Add("'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "'");
                                 sql = string.Format("insert into contactsinfo({0}) values({1})", string.Join(",", keyList), string.Join(",", valueList));
-                                if (Global.ProgramType != PType.LOCAL)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -1144,7 +1144,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             }
                             //验证电话号码是否存在
                             sql = string.Format("select count(*) from contactsinfo where phone = '{0}' and id <> {1}", EscapeSqlValue(this.ValuePhone), this.id);
-                            var count = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql).Rows[0][0].ToString() : Global.LanDBCommon.GetDataTable(sql).Rows[0][0].ToString();
+                            var count = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql).Rows[0][0].ToString() : Global.LanDBCommon.GetDataTable(sql).Rows[0][0].ToString();
                             if (count == "0")
                             {
                                 var whereSql = string.Empty;
@@ -1164,7 +1164,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 }
                                 whereSql = whereSql.TrimEnd(',');
                                 sql = string.Format("update contactsinfo set {0} where id = {1}", whereSql, this.id);
-                                if (Global.ProgramType != PType.LOCAL)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -1233,7 +1233,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     // The edit window writes the new remark into SelectedCallLog. This statement
                     // saves that value, and the list is then reloaded so it shows the stored data.
                     var sql = string.Format("update calllog set remark = '{0}' where id = {1}", EscapeSqlValue(SelectedCallLog.remark), SelectedCallLog.id);
-                    if (Global.ProgramType != PType.LOCAL)
+                    if (Global.ProgramType != PType.Local)
                     {
                         Global.LanDBCommon.ExecuteSql(sql);
                     }
@@ -1402,7 +1402,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 //初始化群组下拉列表
                 this._contactsGroupList = new ObservableCollection<ContactsGroup>();
                 sql = "select * from contactsgroup";
-                dt = Global.ProgramType == Common.PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == Common.PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 foreach (System.Data.DataRow dr in dt.Rows)
                 {
                     // Groups with a negative id are not offered. The stored name "all" is shown
@@ -1434,7 +1434,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     // table stores the text 'true'.
                     sql = "select * from contactscolumn where isedit = true";
                 }
-                dt = Global.ProgramType == Common.PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == Common.PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 ObservableCollection<TextBox> cbbList = new ObservableCollection<TextBox>();
                 ObservableCollection<TextBlock> tbList = new ObservableCollection<TextBlock>();
                 foreach (DataRow dr in dt.Rows)
@@ -1480,7 +1480,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 sql = string.Format("select * from contactsinfo where phone = '{0}'", EscapeSqlValue(ValuePhone));
                 // The first group is the default until a found contact supplies its own group.
                 SelectedContacsGroup = ContactsGroupList.FirstOrDefault();
-                dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 if (dt == null || dt.Rows.Count == 0)
                 {
                     // In DoubleAXB mode a number not found as a phone is also looked up in the poi
@@ -1488,7 +1488,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     if (Global.ConfigInfo.DoubleAXBVersion ?? false)
                     {
                         sql = string.Format("select * from contactsinfo where poi = '{0}'", EscapeSqlValue(ValuePhone));
-                        dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         if (dt.Rows.Count > 0)
                         {
                             Phone = string.Empty;
@@ -1585,7 +1585,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                     }
                     sql = CallLogSql(sql);
-                    var dt = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    var dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     ObservableCollection<CallLogRecord> obList = new ObservableCollection<CallLogRecord>();
                     // index numbers only the rows that are kept, starting at 1, so skipped rows
                     // leave no gaps.

@@ -230,7 +230,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                             // In SINGLE mode one more leading column is dropped.
                                                             // QueryExcute leaves userid unset there, so the
                                                             // column carries no data.
-                                                            if (Global.ProgramType == PType.SINGLE)
+                                                            if (Global.ProgramType == PType.Local)
                                                             {
                                                                 exportData.Columns.RemoveAt(0);
                                                             }
@@ -389,7 +389,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     sql = $"select count(*) from callnumber where (userid = { Global.LoginUser.ID}{(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                 }
                 DataTable dt;
-                dt = Global.ProgramType == PType.SINGLE ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 var count = Convert.ToInt32(dt.Rows[0][0]);
                 DataCount = count;
                 // Ceiling division with a minimum of one page. For example, 85 rows at 40 per page
@@ -466,7 +466,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 // must be 1 or more.
                 sql += $" limit {(CurrPage - 1) * PageSize},{PageSize} ";
                 DataTable dt;
-                dt = Global.ProgramType == PType.SINGLE ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                 ObservableCollection<CallNumber> temp = new ObservableCollection<CallNumber>();
                 int tempindex = 1;
@@ -543,7 +543,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     {
                         searchSql = $"select name,phone{(Global.ProgramType == PType.LAN ? ",smartphoneisowncreate" : "")} from contactsinfo a where (phone in({numbers}) {mergeSql.Replace("{1}", numbers)})";
                     }
-                    foreach (DataRow row in (Global.ProgramType == PType.SINGLE ? SQLiteCommon.GetDataTableBySql(searchSql) : Global.LanDBCommon.GetDataTable(searchSql)).Rows)
+                    foreach (DataRow row in (Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(searchSql) : Global.LanDBCommon.GetDataTable(searchSql)).Rows)
                     {
                         TmpContactsInfoModel model = new TmpContactsInfoModel()
                         {
@@ -888,7 +888,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     {
                                         sql = $"delete from callnumber where userid = {Global.LoginUser.ID}";
                                     }
-                                    if (Global.ProgramType == PType.SINGLE)
+                                    if (Global.ProgramType == PType.Local)
                                     {
                                         SQLiteCommon.ExecuteSql(sql);
                                     }
@@ -902,7 +902,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = $"select number from callnumber where (userid = {Global.LoginUser.ID} {(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                                 }
-                                var dtNum = Global.ProgramType == PType.SINGLE ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                                var dtNum = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                                 int exists = 0;
                                 List<Tuple<int, string>> deleteList = new List<Tuple<int, string>>();
                                 if (dtNum != null && dtNum.Rows.Count > 0)
@@ -991,7 +991,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     Global.IndicateProgressValue = (index * 1.0) / tatolCount;
                                     if (nums.IndexOf(num) == 0)
                                     {
-                                        columns = Global.ProgramType == PType.SINGLE ? "(number,iscall,datetime)" : "(number,iscall,datetime,userid)";
+                                        columns = Global.ProgramType == PType.Local ? "(number,iscall,datetime)" : "(number,iscall,datetime,userid)";
                                     }
                                     // Splits the rows into INSERT statements of at most
                                     // Config.MaxImportCount rows each. With 1000 per batch and
@@ -1002,7 +1002,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                         tempImportSql = new List<string>();
                                         tempcount = 1;
                                     }
-                                    if (Global.ProgramType == PType.SINGLE)
+                                    if (Global.ProgramType == PType.Local)
                                     {
                                         // Each row is saved as not dialed ('0'), stamped with the
                                         // current time. The LAN form also records the importing
@@ -1024,7 +1024,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 foreach (var item in importList)
                                 {
                                     sql = $"insert into callnumber{columns} values {string.Join(",", item)}";
-                                    if (Global.ProgramType == PType.SINGLE)
+                                    if (Global.ProgramType == PType.Local)
                                     {
                                         SQLiteCommon.ExecuteSql(sql);
                                     }
@@ -1085,7 +1085,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 exportData.Columns.RemoveAt(0);
                                 exportData.Columns.RemoveAt(0);
                                 exportData.Columns.Remove("hmdType");
-                                if (Global.ProgramType == PType.SINGLE)
+                                if (Global.ProgramType == PType.Local)
                                 {
                                     exportData.Columns.RemoveAt(0);
                                 }
@@ -1171,7 +1171,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             {
                                 sql = $"delete from callnumber where (userid={Global.LoginUser.ID} {(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                             }
-                            if (Global.ProgramType == PType.SINGLE)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 SQLiteCommon.ExecuteSql(sql);
                             }
@@ -1225,7 +1225,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 ids.Add(item.id);
                             }
                             sql = $"delete from callnumber where id in({string.Join(",", ids)})";
-                            if (Global.ProgramType == PType.SINGLE)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 SQLiteCommon.ExecuteSql(sql);
                             }
@@ -1237,7 +1237,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         else if (SelectedCallNumber != null)
                         {
                             sql = $"delete from callnumber where id = {SelectedCallNumber.id}";
-                            if (Global.ProgramType == PType.SINGLE)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 SQLiteCommon.ExecuteSql(sql);
                             }

@@ -173,7 +173,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 string sql = $@"select a.*,b.columnname from contactscolumn a left join phonecolumns b on a.name = b.columnname order by isedit,id";
                 // The query orders rows by isedit and then id, so built-in columns come first. The
                 // left join sets columnname only for fields marked as phone columns.
-                DataTable dt = Global.ProgramType == PType.LOCALHOST ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                 List<ContactsColumn> list = new List<ContactsColumn>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -263,7 +263,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     if (!SystemList.Any(t => t == content) && !ContactsColumnList.Any(t => t.name == content) && !SystemSql.Any(t => t.ToLower() == content.ToLower()))
                     {
                         string sql = $@"alter table contactsinfo add column {content} varchar(100)";
-                        int r = Global.ProgramType == PType.LOCALHOST ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                        int r = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                         // Any result that is not negative counts as success, so the catalog rows
                         // are written only after the column exists.
                         if (r > -1)
@@ -276,7 +276,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             {
                                 sql = $@"insert into contactscolumn(name,isedit) values('{content}',true)";
                             }
-                            if (Global.ProgramType != PType.LOCALHOST)
+                            if (Global.ProgramType != PType.Local)
                             {
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -287,7 +287,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             if (isphonecolumn)
                             {
                                 sql = $@"insert into phonecolumns(columnname) values('{content}')";
-                                if (Global.ProgramType != PType.LOCALHOST)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -355,12 +355,12 @@ namespace SmartPhoneBoxApp.ViewModel
                         if (isphonecolumn)
                         {
                             sql = $@"select count(*) from phonecolumns where columnname = '{content}'";
-                            dt = Global.ProgramType == PType.LOCALHOST ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                            dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                             int r = Convert.ToInt32(dt.Rows[0][0]);
                             if (r == 0)
                             {
                                 sql = $@"insert into phonecolumns(columnname) values('{content}')";
-                                if (Global.ProgramType != PType.LOCALHOST)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -373,7 +373,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         else
                         {
                             sql = $@"delete from phonecolumns where columnname = '{content}'";
-                            if (Global.ProgramType != PType.LOCALHOST)
+                            if (Global.ProgramType != PType.Local)
                             {
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -401,7 +401,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                         //修改表名，新建同名表
                         sql = $@"alter table contactsinfo rename to contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -495,7 +495,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                           smartphoneisowncreate tinyint(1)
                                                );";
                         }
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -505,7 +505,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                         //查询列字段，转移无变化的数据
                         sql = $@"select * from contactsinfo where 1 = 0";
-                        DataTable dt2 = Global.ProgramType == PType.LOCALHOST ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        DataTable dt2 = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         List<string> ls1 = new List<string>();
                         List<string> ls2 = new List<string>();
                         foreach (DataColumn item in dt2.Columns)
@@ -528,7 +528,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             }
                         }
                         sql = $@"insert into contactsinfo({string.Join(",", ls1)}) select {string.Join(",", ls2)} from contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -537,7 +537,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             SQLiteCommon.ExecuteSql(sql);
                         }
                         sql = $@"drop table contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -549,7 +549,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // The catalog row is renamed only after the data has moved. If a step
                         // above fails, the exception is caught and the catalog keeps the old name.
                         sql = $@"update contactscolumn set name = '{content}' where id = {SelectedContactsColumn.id}";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -585,7 +585,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         CommonExcute.WriteLog($"联系人自定义列操作 [删除] [{SelectedContactsColumn.name}]");
                         //修改表名，新建同名表
                         string sql = $@"alter table contactsinfo rename to contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -662,7 +662,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                      smartphoneisowncreate tinyint(1)
                                  );  ";
                         }
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -672,7 +672,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                         //查询列字段，转移无变化的数据
                         sql = $@"select * from contactsinfo where 1 = 0";
-                        DataTable dt = Global.ProgramType == PType.LOCALHOST ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         List<string> ls1 = new List<string>();
                         List<string> ls2 = new List<string>();
                         foreach (DataColumn item in dt.Columns)
@@ -684,7 +684,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             }
                         }
                         sql = $@"insert into contactsinfo({string.Join(",", ls1)}) select {string.Join(",", ls2)} from contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -693,7 +693,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             SQLiteCommon.ExecuteSql(sql);
                         }
                         sql = $@"drop table contactsinfo_temp";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -703,7 +703,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
 
                         sql = $@"delete from contactscolumn where id = {SelectedContactsColumn.id}";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -714,7 +714,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // The name comes from the list after the mapping above. For built-in
                         // columns this is the real column name, not the display name.
                         sql = $@"delete from phonecolumns where columnname = '{SelectedContactsColumn.name}'";
-                        if (Global.ProgramType != PType.LOCALHOST)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }

@@ -130,7 +130,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         sql = "select * from contactscolumn where isedit = true";
                     }
 
-                    foreach (DataRow dr1 in (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(sql).Rows : Global.LanDBCommon.GetDataTable(sql).Rows)
+                    foreach (DataRow dr1 in (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(sql).Rows : Global.LanDBCommon.GetDataTable(sql).Rows)
                     {
                         l.Add(dr1["name"].ToString());
                     }

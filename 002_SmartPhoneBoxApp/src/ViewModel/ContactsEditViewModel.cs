@@ -85,7 +85,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         if (type == EditType.Add)
                         {
                             sql = string.Format("select count(*) from contactsinfo where phone = '{0}'", this.Phone.Replace("'", "''"));
-                            if ((Global.ProgramType == PType.SQLite ? SQLiteCommon.GetDataTableBySql(sql).Rows[0] : Global.LanDBCommon.GetDataTable(sql).Rows[0])[0].ToString() == "0")
+                            if ((Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql).Rows[0] : Global.LanDBCommon.GetDataTable(sql).Rows[0])[0].ToString() == "0")
                             {
                                 for (int i = 0; i < valueList.Count; i++)
                                 {
@@ -104,7 +104,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                 sql = string.Format("insert into contactsinfo({0}) values({1})", string.Join(",", keyList), string.Join(",", valueList));
                                 
-                                if (Global.ProgramType != PType.SQLite)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -133,7 +133,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         else if (type == EditType.Edit)
                         {
                             sql = string.Format("select count(*) from contactsinfo where phone = '{0}' and id <> {1}", this.Phone.Replace("'", "''"), this.id);
-                            if ((Global.ProgramType == PType.SQLite ? SQLiteCommon.GetDataTableBySql(sql).Rows[0] : Global.LanDBCommon.GetDataTable(sql).Rows[0])[0].ToString() == "0")
+                            if ((Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql).Rows[0] : Global.LanDBCommon.GetDataTable(sql).Rows[0])[0].ToString() == "0")
                             {
                                 string setStr = string.Empty;
 
@@ -150,7 +150,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                 sql = string.Format("update contactsinfo set {0} where id = {1}", setStr, this.id);
 
-                                if (Global.ProgramType != PType.SQLite)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -203,7 +203,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                 contactsGroupList = new ObservableCollection<ContactsGroup>();
                 string str = "select * from contactsgroup";
-                DataTable dt = (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
+                DataTable dt = (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
 
                 foreach (DataRow item in dt.Rows)
                 {
@@ -232,7 +232,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     str = "select * from contactscolumn where isedit = true";
                 }
 
-                dt = (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
+                dt = (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
 
                 ObservableCollection<TextBox> t = new ObservableCollection<TextBox>();
                 ObservableCollection<object> t1 = new ObservableCollection<object>();
@@ -280,12 +280,12 @@ namespace SmartPhoneBoxApp.ViewModel
                 else if (this.type == EditType.Edit)
                 {
                     str = string.Format("select * from contactsinfo where id = {0}", this.id);
-                    dt = (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
+                    dt = (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(str) : Global.LanDBCommon.GetDataTable(str);
 
                     this.SelectedContacsGroup = this.ContactsGroupList.FirstOrDefault(t2 => t2.id.ToString() == dt.Rows[0]["groupid"].ToString()) ?? this.ContactsGroupList.FirstOrDefault();
 
                     str = string.Format("select * from contactsinfo where id = {0}", this.id);
-                    DataRow dr = (Global.ProgramType == PType.SQLite) ? SQLiteCommon.GetDataTableBySql(str).Rows[0] : Global.LanDBCommon.GetDataTable(str).Rows[0];
+                    DataRow dr = (Global.ProgramType == PType.Local) ? SQLiteCommon.GetDataTableBySql(str).Rows[0] : Global.LanDBCommon.GetDataTable(str).Rows[0];
                     this.Name = dr["name"].ToString();
                     this.Phone = dr["phone"].ToString();
                     this.Remark = dr["remark"].ToString();

@@ -150,7 +150,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("delete from callnumber where (userid = {0})", Global.LoginUser.ID);
                                 }
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                     SQLiteCommon.ExecuteSql(sql) :
                                     Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -161,7 +161,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("select number from callnumber where (userid = {0} {1})", Global.LoginUser.ID, string.IsNullOrWhiteSpace(TempUserMember) ? "" : " or " + TempUserMember);
                                 }
-                                DataTable dt = Global.ProgramType == PType.LOCAL ?
+                                DataTable dt = Global.ProgramType == PType.Local ?
                                         SQLiteCommon.GetDataTableBySql(sql)
                                         :
                                         Global.LanDBCommon.GetDataTable(sql);
@@ -273,7 +273,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             foreach (var item in list2)
                             {
                                 sql = string.Format("insert into callnumber({0}) values{1}", string.Join(",", columnList), string.Join(",", item));
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                 SQLiteCommon.ExecuteSql(sql) :
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -371,7 +371,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                             //判断重复的拨打编号是否已经存在数据库中
                                             List<string> poiIDList = new List<string>();
                                             string selectpoiSQL = "select poi from contactsinfo";
-                                            DataTable dtpoi = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(selectpoiSQL) : Global.LanDBCommon.GetDataTable(selectpoiSQL);
+                                            DataTable dtpoi = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(selectpoiSQL) : Global.LanDBCommon.GetDataTable(selectpoiSQL);
                                             if (dtpoi != null)
                                             {
                                                 foreach (DataRow item in dtpoi.Rows)
@@ -594,7 +594,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                             foreach (var item in list)
                                             {
                                                 sql = string.Format("insert into contactsinfo{0} values{1}", column, string.Join(",", item));
-                                                int result = Global.ProgramType == PType.LOCAL ?
+                                                int result = Global.ProgramType == PType.Local ?
                                                     SQLiteCommon.ExecuteSql(sql) :
                                                     Global.LanDBCommon.ExecuteSql(sql);
                                                 if (result == 0)
@@ -839,7 +839,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                             //大黄蜂黑名单0代表正常，1代表风险号码，-1检测失败，
                                             int hmdTypeFor505 = hmdType == 1 ? 0 : (hmdType == 0 ? 1 : -1);
                                             string sql = string.Format("update contactsinfo set hmdtype = '{0}' where phone = '{1}'", hmdType == 1 ? 0 : (hmdType == 0 ? 1 : -1), EscapeSqlText(item));
-                                            if (Global.ProgramType != PType.LOCAL)
+                                            if (Global.ProgramType != PType.Local)
                                             {
                                                 Global.LanDBCommon.ExecuteSql(sql);
                                             }
@@ -849,7 +849,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                             }
 
                                             string sqlFor505 = string.Format("update callnumber set hmdtype = '{0}' where number = '{1}'", hmdTypeFor505, EscapeSqlText(item));
-                                            if (Global.ProgramType != PType.LOCAL)
+                                            if (Global.ProgramType != PType.Local)
                                             {
                                                 Global.LanDBCommon.ExecuteSql(sqlFor505);
                                             }
@@ -1482,7 +1482,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     globalSQL += !string.IsNullOrWhiteSpace(memberStr) ? " where " + memberStr : "";
                 }
                 countsql = string.Format("select count(*) {0}", globalSQL);
-                DataTable dtCount = Global.ProgramType == PType.LOCAL
+                DataTable dtCount = Global.ProgramType == PType.Local
                     ? SQLiteCommon.GetDataTableBySql(countsql)
                     : Global.LanDBCommon.GetDataTable(countsql);
                 int _total = Convert.ToInt32(dtCount.Rows[0][0]);
@@ -1546,7 +1546,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     columnStr = "dialtime";
                 }
                 querysql += string.Format(" order by {2} {3} limit {0},{1}", ((CurrPage - 1) * PageSize), PageSize, columnStr, IsOrderDesc ? "desc" : "");
-                DataTable dt = Global.ProgramType == PType.LOCAL
+                DataTable dt = Global.ProgramType == PType.Local
                     ? SQLiteCommon.GetDataTableBySql(querysql)
                     : Global.LanDBCommon.GetDataTable(querysql);
 
@@ -1578,7 +1578,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 numberList.Clear();
                 if (numberList.Count > 0)
                 {
-                    DataTable dtCalllog = Global.ProgramType == PType.LOCAL ?
+                    DataTable dtCalllog = Global.ProgramType == PType.Local ?
                        SQLiteCommon.GetDataTableBySql(selectLastDialTime) :
                        Global.LanDBCommon.GetDataTable(selectLastDialTime);
                     foreach (DataRow dr in dtCalllog.Rows)
@@ -1945,7 +1945,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 index++;
                             }
                             string sql = string.Format("update contactsinfo set groupid = {0} where phone in ({1})", groupID, string.Join(",", phones));
-                            if (Global.ProgramType != PType.LOCAL)
+                            if (Global.ProgramType != PType.Local)
                             {
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -2023,7 +2023,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     {
                         string selectedNumber = SelectedContacts.Row["valuephone"].ToString();
                         string sql = string.Format("delete from contactsinfo where phone = '{0}'", EscapeSqlText(selectedNumber));
-                        if (Global.ProgramType != PType.LOCAL)
+                        if (Global.ProgramType != PType.Local)
                         {
                             Global.LanDBCommon.ExecuteSql(sql);
                         }
@@ -2145,7 +2145,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("delete from callnumber where (userid = {0})", Global.LoginUser.ID);
                                 }
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                     SQLiteCommon.ExecuteSql(sql) :
                                     Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -2156,7 +2156,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("select number from callnumber where (userid = {0} {1})", Global.LoginUser.ID, string.IsNullOrWhiteSpace(TempUserMember) ? "" : " or " + TempUserMember);
                                 }
-                                DataTable dt = Global.ProgramType == PType.LOCAL ?
+                                DataTable dt = Global.ProgramType == PType.Local ?
                                         SQLiteCommon.GetDataTableBySql(sql)
                                         :
                                         Global.LanDBCommon.GetDataTable(sql);
@@ -2264,7 +2264,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             foreach (var item in list2)
                             {
                                 sql = string.Format("insert into callnumber({0}) values{1}", string.Join(",", columnList), string.Join(",", item));
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                 SQLiteCommon.ExecuteSql(sql) :
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -2321,7 +2321,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("delete from callnumber where (userid = {0})", Global.LoginUser.ID);
                                 }
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                     SQLiteCommon.ExecuteSql(sql) :
                                     Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -2332,7 +2332,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 {
                                     sql = string.Format("select number from callnumber where (userid = {0} {1})", Global.LoginUser.ID, string.IsNullOrWhiteSpace(TempUserMember) ? "" : " or " + TempUserMember);
                                 }
-                                DataTable dt = Global.ProgramType == PType.LOCAL ?
+                                DataTable dt = Global.ProgramType == PType.Local ?
                                         SQLiteCommon.GetDataTableBySql(sql)
                                         :
                                         Global.LanDBCommon.GetDataTable(sql);
@@ -2447,7 +2447,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             foreach (var item in list2)
                             {
                                 sql = string.Format("insert into callnumber({0}) values{1}", string.Join(",", columnList), string.Join(",", item));
-                                count = Global.ProgramType == PType.LOCAL ?
+                                count = Global.ProgramType == PType.Local ?
                                 SQLiteCommon.ExecuteSql(sql) :
                                 Global.LanDBCommon.ExecuteSql(sql);
                             }
@@ -2521,7 +2521,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 }
 
                                                 string deleteSql = string.Format("delete from contactsinfo where phone = '{0}'", EscapeSqlText(newphone));
-                                                if (Global.ProgramType != PType.LOCAL)
+                                                if (Global.ProgramType != PType.Local)
                                                 {
                                                     Global.LanDBCommon.ExecuteSql(deleteSql);
                                                 }
@@ -2531,7 +2531,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                 }
                                                 deleteSql = string.Format("update contactsinfo set phone='{0}',电话1='{1}',电话2='{2}',电话3='{3}',remark='{4}' where poi='{5}'",
                                                     EscapeSqlText(newphone), EscapeSqlText(phone1), EscapeSqlText(phone2), EscapeSqlText(phone3), EscapeSqlText(model.address), EscapeSqlText(poi));
-                                                if (Global.ProgramType != PType.LOCAL)
+                                                if (Global.ProgramType != PType.Local)
                                                 {
                                                     Global.LanDBCommon.ExecuteSql(deleteSql);
                                                 }
@@ -2758,7 +2758,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     bool existsData = false;
                                     List<string> phoneList = new List<string>();
                                     string selectPhoneSQL = "select phone from contactsinfo";
-                                    DataTable dtphone = Global.ProgramType == PType.LOCAL ? SQLiteCommon.GetDataTableBySql(selectPhoneSQL) : Global.LanDBCommon.GetDataTable(selectPhoneSQL);
+                                    DataTable dtphone = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(selectPhoneSQL) : Global.LanDBCommon.GetDataTable(selectPhoneSQL);
                                     if (dtphone != null && dtphone.Rows.Count > 0)
                                     {
                                         foreach (DataRow dtphoneRow in dtphone.Rows)
@@ -2937,7 +2937,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                                 column2 = column2.TrimEnd(',');
                                                 sql = string.Format("update contactsinfo set groupid = {0},{1} where phone='{2}'", groupidStr, column2, EscapeSqlText(item[CommonExcute.GetStringByName("dianhua")]));
-                                                if (Global.ProgramType != PType.LOCAL)
+                                                if (Global.ProgramType != PType.Local)
                                                 {
                                                     Global.LanDBCommon.ExecuteSql(sql);
                                                 }
@@ -2955,7 +2955,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     foreach (var item in list)
                                     {
                                         sql = string.Format("insert into contactsinfo{0} values{1}", column, string.Join(",", item));
-                                        int result = Global.ProgramType == PType.LOCAL ?
+                                        int result = Global.ProgramType == PType.Local ?
                                             SQLiteCommon.ExecuteSql(sql) :
                                             Global.LanDBCommon.ExecuteSql(sql);
                                         if (result == 0)
@@ -3026,7 +3026,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             }
                             whereStr = whereStr.TrimEnd(',');
                             string sql = string.Format("select a.phone,b.name from contactsinfo a join contactsgroup b on a.groupid = b.id where a.phone in({0})", whereStr);
-                            DataTable dtGroupName = Global.ProgramType == PType.LOCAL
+                            DataTable dtGroupName = Global.ProgramType == PType.Local
                                 ? SQLiteCommon.GetDataTableBySql(sql)
                                 : Global.LanDBCommon.GetDataTable(sql);
 
@@ -3195,7 +3195,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     }
 
                                     string delSql = string.Format("delete from contactsinfo where id in ({0})", string.Join(",", deleteIdList));
-                                    if (Global.ProgramType != PType.LOCAL)
+                                    if (Global.ProgramType != PType.Local)
                                     {
                                         Global.LanDBCommon.ExecuteSql(delSql);
                                     }
@@ -3208,7 +3208,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     if (isDeleteCalllog)
                                     {
                                         delSql = string.Format("delete from calllog where number in ({0})", string.Join(",", deletePhoneList));
-                                        if (Global.ProgramType != PType.LOCAL)
+                                        if (Global.ProgramType != PType.Local)
                                         {
                                             Global.LanDBCommon.ExecuteSql(delSql);
                                         }
@@ -3254,7 +3254,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 }));
                 string sql = "select * from contactsgroup";
 
-                DataTable dt = Global.ProgramType == PType.LOCAL ?
+                DataTable dt = Global.ProgramType == PType.Local ?
                     SQLiteCommon.GetDataTableBySql(sql) :
                     Global.LanDBCommon.GetDataTable(sql);
                 foreach (DataRow item in dt.Rows)
@@ -3313,7 +3313,7 @@ namespace SmartPhoneBoxApp.ViewModel
         private void InitContactsColumn()
         {
             string sql = "select * from contactscolumn where name<> 'dialtime' and name <> 'dialstate' and name <> 'talkstate'";
-            DataTable dt = Global.ProgramType == PType.LOCAL ?
+            DataTable dt = Global.ProgramType == PType.Local ?
                 SQLiteCommon.GetDataTableBySql(sql) :
                 Global.LanDBCommon.GetDataTable(sql);
             Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -3395,10 +3395,10 @@ namespace SmartPhoneBoxApp.ViewModel
                     string content = form.content;
                     string safeContent = (content ?? string.Empty).Replace("'", "''");
                     sql = string.Format("select * from contactsgroup where name='{0}' ", safeContent);
-                    if (Global.ProgramType != PType.LOCAL ? Global.LanDBCommon.GetDataTable(sql).Rows.Count == 0 : SQLiteCommon.GetDataTableBySql(sql).Rows.Count == 0)
+                    if (Global.ProgramType != PType.Local ? Global.LanDBCommon.GetDataTable(sql).Rows.Count == 0 : SQLiteCommon.GetDataTableBySql(sql).Rows.Count == 0)
                     {
                         sql = string.Format("insert into contactsgroup(name) values('{0}')", safeContent);
-                        if (Global.ProgramType != PType.LOCAL ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
+                        if (Global.ProgramType != PType.Local ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
                         {
                             Init();
                         }
@@ -3435,10 +3435,10 @@ namespace SmartPhoneBoxApp.ViewModel
                     string safeContent = (content ?? string.Empty).Replace("'", "''");
 
                     sql = string.Format("select * from contactsgroup where name='{0}' and id <> {1}", safeContent, SelectedContacsGroup.id);
-                    if (Global.ProgramType != PType.LOCAL ? Global.LanDBCommon.GetDataTable(sql).Rows.Count == 0 : SQLiteCommon.GetDataTableBySql(sql).Rows.Count == 0)
+                    if (Global.ProgramType != PType.Local ? Global.LanDBCommon.GetDataTable(sql).Rows.Count == 0 : SQLiteCommon.GetDataTableBySql(sql).Rows.Count == 0)
                     {
                         sql = string.Format("update contactsgroup set name = '{0}' where id = {1}", safeContent, SelectedContacsGroup.id);
-                        if (Global.ProgramType != PType.LOCAL ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
+                        if (Global.ProgramType != PType.Local ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
                         {
                             Init();
                         }
@@ -3469,7 +3469,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 if (DialogWindow.ShowMessage(CommonExcute.GetStringByName("shifoushanchu") + CommonExcute.GetStringByName("fenzu") + "[" + selectedContacsGroup.name + "]", CommonExcute.GetStringByName("tishi"), MessageBoxButton.YesNo, MessageType.Information) == MessageBoxResult.Yes)
                 {
                     string sql = string.Format("delete from contactsgroup where id = {0} ", SelectedContacsGroup.id);
-                    if (Global.ProgramType != PType.LOCAL ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
+                    if (Global.ProgramType != PType.Local ? Global.LanDBCommon.ExecuteSql(sql) > 0 : SQLiteCommon.ExecuteSql(sql) > 0)
                     {
                         Init();
                     }
@@ -3598,7 +3598,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             {
                                 isRefresh=true;
                                 sql = "insert into contactsgroup(id,name) values(-1,'dialunconnected')";
-                                if (Global.ProgramType != PType.LOCAL)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -3611,7 +3611,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             {
                                 isRefresh = true;
                                 sql = "insert into contactsgroup(id,name) values(-2,'dialconnected')";
-                                if (Global.ProgramType != PType.LOCAL)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -3744,7 +3744,7 @@ namespace SmartPhoneBoxApp.ViewModel
         {
             get
             {
-                return Global.ProgramType != PType.LOCAL ? Visibility.Collapsed : Visibility.Visible;
+                return Global.ProgramType != PType.Local ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 

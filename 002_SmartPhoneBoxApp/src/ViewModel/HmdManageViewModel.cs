@@ -203,7 +203,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     string UpdateContent = editWindow.content;
                     string UpdateSql = string.Format("update hmdmanage set `phonenumber`='{0}' where `id` = {1}", EscapeSql(UpdateContent), SelectedHmdManage.ID);
-                    if (Global.ProgramType == ProgramType.CLIENT)
+                    if (Global.ProgramType == PType.LAN)
                     {
                         Global.LanDBCommon.ExecuteSql(UpdateSql);
                     }
@@ -229,7 +229,7 @@ namespace SmartPhoneBoxApp.ViewModel
             {
                 string Content = editWindow.content;
                 string InsertSql = string.Format("insert into hmdmanage(`phonenumber`,`type`) values('{0}','{1}')", EscapeSql(Content), SelectedType?.value);
-                if (Global.ProgramType == ProgramType.CLIENT)
+                if (Global.ProgramType == PType.LAN)
                 {
                     Global.LanDBCommon.ExecuteSql(InsertSql);
                 }
@@ -261,7 +261,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             idList.Add(item.ID);
                         }
                         var DelSql = string.Format("delete from hmdmanage where id in({0})", string.Join(",", idList));
-                        if (Global.ProgramType == ProgramType.CLIENT)
+                        if (Global.ProgramType == PType.LAN)
                         {
                             Global.LanDBCommon.ExecuteSql(DelSql);
                         }
@@ -336,7 +336,7 @@ namespace SmartPhoneBoxApp.ViewModel
                              foreach (var item in execSqlList)
                              {
                                  SQL = string.Format("insert into hmdmanage(`phonenumber`,`type`) values {0}", string.Join(",", item));
-                                 if (Global.ProgramType == ProgramType.CLIENT)
+                                 if (Global.ProgramType == PType.LAN)
                                  {
                                      Global.LanDBCommon.ExecuteSql(SQL);
                                  }
@@ -592,7 +592,7 @@ namespace SmartPhoneBoxApp.ViewModel
             try
             {
                 var sqlCount = $"select count(*) from hmdmanage  {WhereContent} ";
-                var countTable = Global.ProgramType == ProgramType.CLIENT ? Global.LanDBCommon.GetDataTable(sqlCount) : SQLiteCommon.GetDataTableBySql(sqlCount);
+                var countTable = Global.ProgramType == PType.LAN ? Global.LanDBCommon.GetDataTable(sqlCount) : SQLiteCommon.GetDataTableBySql(sqlCount);
                 var tmpDataCount = Convert.ToInt32(countTable.Rows[0][0]);
                 DataCount = tmpDataCount;
                 TotalPage = tmpDataCount / PageSize;
@@ -642,7 +642,7 @@ namespace SmartPhoneBoxApp.ViewModel
             {
                 var resList = new List<HmdManageModel>();
                 var sql = $"select * from hmdmanage  {WhereContent} limit {(CurrPage - 1) * PageSize},{PageSize}";
-                var table = Global.ProgramType == ProgramType.CLIENT ? Global.LanDBCommon.GetDataTable(sql) : SQLiteCommon.GetDataTableBySql(sql);
+                var table = Global.ProgramType == PType.LAN ? Global.LanDBCommon.GetDataTable(sql) : SQLiteCommon.GetDataTableBySql(sql);
                 foreach (DataRow dr in table.Rows)
                 {
                     var hmdModel = new HmdManageModel();

@@ -139,7 +139,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         // separator, the same key AIAnswer uses.
                         string sql = string.Format("select * from aianswerinfo where aianswerid = '{0}'", EscapeSql(SelectedCallLog.number + SelectedCallLog.answertime));
 
-                        DataTable dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                         if (dt != null && dt.Rows.Count > 0)
                         {
@@ -389,7 +389,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     sql = string.Format("select * from contactsinfo where phone = '{0}'", EscapeSql(CurrPhoneNumber));
 
-                    DataTable dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                     if (dt != null)
                     {
@@ -800,7 +800,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             if (callNumber != null)
                             {
                                 sql = string.Format("update callnumber set iscall = '1' where id = {0}", callNumber.id);
-                                if (Global.ProgramType != PType.SingleProgram)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sql);
                                 }
@@ -866,7 +866,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                     {
                                         //写入失败 重置iscall
                                         sql = string.Format("update callnumber set iscall = '0' where id = {0}", callNumber.id);
-                                        if (Global.ProgramType != PType.SingleProgram)
+                                        if (Global.ProgramType != PType.Local)
                                         {
                                             Global.LanDBCommon.ExecuteSql(sql);
                                         }
@@ -1209,7 +1209,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     {
                         string sql = string.Format("select * from aianswerinfo where aianswerid = '{0}'", EscapeSql(SelectedCallLog.number + SelectedCallLog.answertime));
 
-                        DataTable dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                         if (dt != null && dt.Rows.Count > 0)
                         {
@@ -1311,7 +1311,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     string sql = string.Format("select result from recordchangestring where recordfile = '{0}'", EscapeSql(SelectedCallLog.recordpath));
 
-                    DataTable dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     // A saved conversion is shown directly. A new conversion runs only when there
                     // is no row or the saved text is blank.
                     if (dt == null || dt.Rows.Count == 0 || string.IsNullOrWhiteSpace(dt.Rows[0][0].ToString()))
@@ -1366,7 +1366,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                                             EscapeSql(SelectedCallLog.recordpath),
                                                                             EscapeSql(msg));
 
-                                                    insertCount = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                                    insertCount = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
 
                                                     Application.Current.Dispatcher.Invoke(() =>
                                                     {
@@ -1469,7 +1469,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                                                 EscapeSql(SelectedCallLog.recordpath),
                                                                                 EscapeSql(msg));
 
-                                                        insertCount = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                                        insertCount = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
 
                                                         Application.Current.Dispatcher.Invoke(() =>
                                                         {
@@ -1770,7 +1770,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                 }
 
-                DataTable dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
 
                 ObservableCollection<CallLogRecord> callLogRecordList = new ObservableCollection<CallLogRecord>();
 
@@ -1857,7 +1857,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         sql = $"select count(*) from calllog where userid = ({Global.LoginUser.ID})";
                     }
 
-                    dt = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                    dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                     int totalCount;
                     // The same total goes to the view and to the global count.
                     CallTotalCount = totalCount = Convert.ToInt32(dt.Rows[0][0]);
@@ -1885,7 +1885,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     string sql = $"update calllog set remark = '{EscapeSql(SelectedCallLog.remark)}' where id = {SelectedCallLog.id}";
 
-                    if (Global.ProgramType != PType.SingleProgram)
+                    if (Global.ProgramType != PType.Local)
                     {
                         Global.LanDBCommon.ExecuteSql(sql);
                     }
@@ -2040,7 +2040,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                             // the dial still goes ahead.
                                                             for (int n = 0; n < 3; n++)
                                                             {
-                                                                int result = Global.ProgramType == PType.SingleProgram ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                                                int result = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                                                                 if (result > 0)
                                                                 {
                                                                     isUpdateSucee = true;
@@ -2121,7 +2121,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                                         // Other contacts holding the same first number are
                                                                         // removed before this poi's contact takes it.
                                                                         sql = $"delete from contactsinfo where phone = '{EscapeSql(phone0)}' and poi<>'{EscapeSql(poi)}'";
-                                                                        if (Global.ProgramType != PType.SingleProgram)
+                                                                        if (Global.ProgramType != PType.Local)
                                                                         {
                                                                             Global.LanDBCommon.ExecuteSql(sql);
                                                                         }
@@ -2132,7 +2132,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                                         CommonExcute.WriteLog(sql);
 
                                                                         sql = $"update contactsinfo set phone='{EscapeSql(phone0)}',电话1='{EscapeSql(phone1)}',电话2='{EscapeSql(phone2)}',电话3='{EscapeSql(phone3)}',remark='{EscapeSql(poiModel.address)}' where poi='{EscapeSql(poi)}'";
-                                                                        if (Global.ProgramType != PType.SingleProgram)
+                                                                        if (Global.ProgramType != PType.Local)
                                                                         {
                                                                             Global.LanDBCommon.ExecuteSql(sql);
                                                                         }
@@ -2217,7 +2217,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                             lock (RealTimeState.AutoCallLock)
                                                             {
                                                                 sql = string.Format("update callnumber set iscall = '0' where id = {0}", callNumber.id);
-                                                                if (Global.ProgramType != PType.SingleProgram)
+                                                                if (Global.ProgramType != PType.Local)
                                                                 {
                                                                     Global.LanDBCommon.ExecuteSql(sql);
                                                                 }
@@ -2298,7 +2298,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                                                 lock (RealTimeState.AutoCallLock)
                                                                 {
                                                                     sql = string.Format("update callnumber set iscall = '0' where id = {0}", callNumber.id);
-                                                                    if (Global.ProgramType != PType.SingleProgram)
+                                                                    if (Global.ProgramType != PType.Local)
                                                                     {
                                                                         Global.LanDBCommon.ExecuteSql(sql);
                                                                     }

@@ -447,7 +447,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         else
                         {
                             DataTable dt = null;
-                            if ((int)Global.ProgramType == (int)ProgramType.Desktop)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 dt = SQLiteCommon.GetDataTableBySql(cmd);
                             }

@@ -111,7 +111,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             // Columns are removed before the renaming loop because Remove looks
                             // them up by their original property names. After renaming, these
                             // lookups would no longer match.
-                            if (Global.ProgramType == PType.None)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 dataTable.Columns.Remove("UserName");
                             }
@@ -429,7 +429,7 @@ namespace SmartPhoneBoxApp.ViewModel
 
                         // A program of type None reads the local SQLite database. Any other
                         // program type that is not LAN uses the LAN database.
-                        DataTable dataTable = Global.ProgramType == PType.None ? SQLiteCommon.GetDataTableBySql(sSql) : Global.LanDBCommon.GetDataTable(sSql);
+                        DataTable dataTable = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sSql) : Global.LanDBCommon.GetDataTable(sSql);
                         foreach (DataRow dr in dataTable.Rows)
                         {
                             listTemp.Add(new TempCallReport

@@ -227,7 +227,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     {
                         sql = string.Format("update smstable set isread = '1' where phone = '{0}' and userid = {1}", SqlEscape(this.Phone), this.userid);
                     }
-                    int resultnum = Global.ProgramType == PType.InNetwork ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                    int resultnum = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                     // Init runs under sendlock, so a reload started from Send or from a menu click
                     // cannot interleave with another reload building the same list.
                     lock (this.sendlock)
@@ -242,7 +242,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             string phone10 = this.Phone.Substring(this.Phone.Length - 10, 10);
                             string selectsql = string.Format("select phone from smstable where phone like '%{0}'", SqlEscape(phone10));
-                            DataTable resultdttemp = Global.ProgramType == PType.InNetwork ? SQLiteCommon.GetDataTableBySql(selectsql) : Global.LanDBCommon.GetDataTable(selectsql);
+                            DataTable resultdttemp = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(selectsql) : Global.LanDBCommon.GetDataTable(selectsql);
                             if (resultdttemp.Rows.Count > 0)
                             {
                                 valuephone = resultdttemp.Rows[0][0].ToString();
@@ -268,7 +268,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 sql = string.Format("select * from smstable where phone = '{0}' and userid = {1} order by datetime ", SqlEscape(valuephone), this.userid);
                             }
                         }
-                        DataTable ddteTemp = Global.ProgramType == PType.InNetwork ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        DataTable ddteTemp = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         foreach (DataRow r in ddteTemp.Rows)
                         {
                             SMSTable sms = new SMSTable();
@@ -353,7 +353,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                         // locals have already been used by then, so only this
                                         // statement depends on them.
                                         sql = string.Format("delete from smstable where id = '{0}'", item.id);
-                                        resultnum = Global.ProgramType == PType.InNetwork ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
+                                        resultnum = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
                                         this.IsBusy = false;
                                         // The list is rebuilt from the database, so the deleted
                                         // bubble disappears.
@@ -459,7 +459,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 Global.LoginUser.ID, !string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "" + "" + "" + "", diyList.Count > 0 ? " or " + string.Join(" or ", diyList) : "");
 
                             }
-                            ddteTemp = Global.ProgramType == PType.InNetwork ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                            ddteTemp = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                             if (ddteTemp != null && ddteTemp.Rows.Count > 0)
                             {
                                 // Without permission to see hidden numbers, the displayed number
@@ -509,7 +509,7 @@ namespace SmartPhoneBoxApp.ViewModel
             if (value == null) return value;
             string escaped = value.Replace("'", "''");
             // 局域网数据库中反斜杠为字符串转义符
-            return Global.ProgramType == PType.InNetwork ? escaped : escaped.Replace("\\", "\\\\");
+            return Global.ProgramType == PType.Local ? escaped : escaped.Replace("\\", "\\\\");
         }
 
         /// <summary>
@@ -561,7 +561,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         if (deleteId.HasValue)
                         {
                             string deletesql = string.Format("delete from smstable where id = '{0}'", deleteId.Value);
-                            if (Global.ProgramType == PType.InNetwork)
+                            if (Global.ProgramType == PType.Local)
                             {
                                 SQLiteCommon.ExecuteSql(deletesql);
                             }
@@ -641,7 +641,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 sendsql = string.Format("insert into smstable(phone,content,datetime,type,ischeck,`index`,userid,devicename,ccid) values('{0}','{1}','{2}','{3}',{4},{5},{6},'{7}','{8}')",
                                     SqlEscape(phone), SqlEscape(sendText), dt.ToString("yyyy-MM-dd HH:mm:ss"), "3", false, 0, Global.LoginUser.ID, SqlEscape(sendDeviceInfo.deviceName), SqlEscape(sendDeviceInfo.CCID));
                             }
-                            int sendnum = Global.ProgramType == PType.InNetwork ? SQLiteCommon.ExecuteSql(sendsql) : Global.LanDBCommon.ExecuteSql(sendsql);
+                            int sendnum = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sendsql) : Global.LanDBCommon.ExecuteSql(sendsql);
                             if (sendnum == 0)
                             {
                                 CommonExcute.WriteLog(string.Format("sql error sql = [{0}]", sendsql));
@@ -686,7 +686,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 // inserted above. Two sends to the same number within one second
                                 // share that key, and both rows change together.
                                 sendsql = string.Format("update smstable set type = '1' where phone = '{0}' and datetime = '{1}' ", SqlEscape(phone), dt.ToString("yyyy-MM-dd HH:mm:ss"));
-                                if (Global.ProgramType != PType.InNetwork)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sendsql);
                                 }
@@ -706,7 +706,7 @@ namespace SmartPhoneBoxApp.ViewModel
                                 // failure.
                                 SMSManageViewModel.RefreshLocal = true;
                                 sendsql = string.Format("update smstable set type = '4' where phone = '{0}' and datetime = '{1}'", SqlEscape(phone), dt.ToString("yyyy-MM-dd HH:mm:ss"));
-                                if (Global.ProgramType != PType.InNetwork)
+                                if (Global.ProgramType != PType.Local)
                                 {
                                     Global.LanDBCommon.ExecuteSql(sendsql);
                                 }

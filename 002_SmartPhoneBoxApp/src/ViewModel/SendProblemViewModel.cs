@@ -252,7 +252,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     }
                     var softwareVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
                     //软件类型
-                    var softwareToString = Global.ProgramType == ProgramType.SingleVersion ? "单机版" : "网络版";
+                    var softwareToString = Global.ProgramType == PType.Local ? "单机版" : "网络版";
                     var fuzhu = new StringBuilder();
                     fuzhu.AppendLine($"系统版本：{systemVersion}");
                     fuzhu.AppendLine($"系统类型： {systemType}");
@@ -279,7 +279,7 @@ namespace SmartPhoneBoxApp.ViewModel
                     setting.AppendLine($"\tIP地址：{sysConfig.IP}");
                     setting.AppendLine($"\t端口：{sysConfig.Point}");
                     setting.AppendLine($"系统");
-                    setting.AppendLine($"\t版本：{(Global.ProgramType == ProgramType.SingleVersion ? "单机版" : "网络版")} {Global.SoftwareVersion}");
+                    setting.AppendLine($"\t版本：{(Global.ProgramType == PType.Local ? "单机版" : "网络版")} {Global.SoftwareVersion}");
                     setting.AppendLine($"\t语言：{(Global.Language == LanguageType.CN ? "中文" : "英文")}");
                     setting.AppendLine($"声卡");
                     setting.AppendLine($"\tUsetSB扬声器(空闲)：{sysConfig.USBSpeaker}");

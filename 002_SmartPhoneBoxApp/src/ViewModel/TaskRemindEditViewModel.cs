@@ -251,7 +251,7 @@ namespace SmartPhoneBoxApp.ViewModel
                             // UserMember, which is appended as a raw SQL condition.
                             sql = $"select * from contactsinfo where (phone = '{safePhone}' {(diyPhoneColumnsList.Count > 0 ? " or " + string.Join(" or ", diyPhoneColumnsList) : "")}) and (userid={Global.LoginUser.ID} {(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                         }
-                        System.Data.DataTable dt = Global.ProgramType == PType.Default ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        System.Data.DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         // Only the first matching row decides; the number is masked when that
                         // contact was not created on the phone ("false" compared
                         // case-insensitively).

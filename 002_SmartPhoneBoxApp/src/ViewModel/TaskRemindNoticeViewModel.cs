@@ -193,7 +193,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             sql = $"select * from contactsinfo where (phone = '{safeValue}' {(diyPhoneColumnsList.Count > 0 ? " or " + string.Join(" or ", diyPhoneColumnsList) : "")}) and (userid={Global.LoginUser.ID} {(!string.IsNullOrWhiteSpace(Global.UserMember) ? " or " + Global.UserMember : "")})";
                         }
-                        System.Data.DataTable dt = Global.ProgramType == PType.Default ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        System.Data.DataTable dt = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
                         // If no contact matches, or the first match was created on the phone,
                         // Phone shows the plain number.
                         if (dt != null && dt.Rows.Count > 0 && dt.Rows[0]["smartphoneisowncreate"].ToString().ToLower() == "false")
