@@ -262,7 +262,7 @@ namespace SmartPhoneBoxApp.Common
         /// <summary>
         /// 登录后的后台初始化
         /// </summary>
-        private void ain()
+        private void BackgroundInit()
         {
             try
             {

@@ -284,7 +284,7 @@ namespace SmartPhoneBoxApp.Common
 				SmartPhoneBoxSDK.InitSDK("logs");
 				RefreshCallback();
 				OpenDevice();
-				Task.Factory.StartNew(ain);
+				Task.Factory.StartNew(BackgroundInit);
 				Task.Factory.StartNew(delegate
 				{
 					try
