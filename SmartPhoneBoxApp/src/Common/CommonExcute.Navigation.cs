@@ -173,12 +173,7 @@ namespace SmartPhoneBoxApp.Common
                         nevigateItemList.Remove(item);
                     }
                 }
-                else
-                {
-                    // An empty or blank HideMenuIndex clears the whole menu, so no navigation item
-                    // is shown at all; callers get an empty list, not the full one.
-                    nevigateItemList.Clear();
-                }
+                // An empty or blank HideMenuIndex hides nothing: callers get the full list.
                 return nevigateItemList;
             }
             catch (Exception noe)

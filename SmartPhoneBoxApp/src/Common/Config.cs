@@ -31,7 +31,7 @@ namespace SmartPhoneBoxApp.Common
         public static string defaultLogPath => Path.Combine(Environment.CurrentDirectory, "logs");
 
         /// <summary>
-        /// 菜单：index 含 system 的始终显示，其余只在 LocalConfig.HideMenuIndex 列出其 index 时显示
+        /// 菜单：index 含 system 的始终显示，其余只在 LocalConfig.HideMenuIndex 列出其 index 时显示（HideMenuIndex 为空时全部显示）
         /// </summary>
         public static readonly List<ShowMenuModel> MenuList = new List<ShowMenuModel>
         {

@@ -30,8 +30,8 @@ CREATE TABLE IF NOT EXISTS config (
     phonemessagefilename TEXT, phonemessagetime TEXT, restartresetaiandautopush TEXT, recorderrorreconnectdevice TEXT,
     mt7688url TEXT
 );
--- The code only updates config and reads it back, so the row must exist. An empty hidemenuindex hides the
--- whole menu, so the row lists every non-system index of Config.MenuList; systemnettype '0' leaves the
+-- The code only updates config and reads it back, so the row must exist. The row lists every non-system index
+-- of Config.MenuList (an empty hidemenuindex shows them all too); systemnettype '0' leaves the
 -- device's network mode as it is, point is the WebSocket server's port (recordpath: Config.CheckSQLiteDB).
 INSERT INTO config (hidemenuindex, systemnettype, point) SELECT '1,2,3,4,5,7,8,9,10,11,15', '0', '8555' WHERE NOT EXISTS (SELECT 1 FROM config);
 
