@@ -138,14 +138,14 @@ namespace SmartPhoneBoxApp.Common
                 string uri = string.Format("{0}/{1}", GetFTPUrl(), fileName);
                 FtpWebRequest ftp = CreateFtpWebRequest(uri, System.Net.WebRequestMethods.Ftp.DeleteFile);
                 // GetFtpResponse turns a WebException into null, so here null means the delete
-                // request failed and is reported as true, while a received response returns false.
+                // request failed and is reported as false, while a received response returns true.
                 var res = GetFtpResponse(ftp);
                 if (res == null)
                 {
                     CommonExcute.WriteLog("FTP DeleteFile response = null");
-                    return true;
+                    return false;
                 }
-                return false;
+                return true;
             }
             catch (Exception ex)
             {
