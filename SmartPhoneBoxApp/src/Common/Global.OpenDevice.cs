@@ -194,10 +194,6 @@ namespace SmartPhoneBoxApp.Common
                                         CommonExcute.WriteLog("Return SIMCB_GetCurState_Multi " + isGet);
                                         if (isGet)
                                         {
-                                            // The pointer is freed here, before the structure is
-                                            // read from it below. Any change to this block has to
-                                            // keep that order in mind.
-                                            SmartPhoneBoxSDK.Free(simCb);
                                             break;
                                         }
 
@@ -207,6 +203,7 @@ namespace SmartPhoneBoxApp.Common
                                     if (isGet)
                                     {
                                         var simbstate = (SIMCBState)Marshal.PtrToStructure(simCb, typeof(SIMCBState));
+                                        SmartPhoneBoxSDK.Free(simCb);
                                         currDeviceInfo.CBState = simbstate.state;
                                     }
                                 }
