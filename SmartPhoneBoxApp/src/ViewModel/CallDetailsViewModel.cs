@@ -624,8 +624,8 @@ namespace SmartPhoneBoxApp.ViewModel
                         }
                         if (list.Any(t => t == SelectedCallLog.recordpath))
                         {
-                            // On this path the save dialog is opened from the download task, not
-                            // from the UI thread.
+                            // On this path the file is downloaded on a task; the save dialog is
+                            // then opened on the UI thread.
                             Task.Factory.StartNew(() =>
                             {
                                 try
@@ -634,18 +634,21 @@ namespace SmartPhoneBoxApp.ViewModel
                                     Global.BusyIndicateMsg = Common.CommonExcute.GetStringByName("zhengzaixiazai");
                                     if (Global.ftpCommon.DownloadFile(SelectedCallLog.recordpath, playFileName))
                                     {
-                                        SaveFileDialog saveFileDialog = new SaveFileDialog();
-
-                                        saveFileDialog.Filter = filter;
-                                        saveFileDialog.Title = Common.CommonExcute.GetStringByName("daochuluyin");
-                                        saveFileDialog.FileName = Common.CommonExcute.GetStringByName("tonghualuyin") + SelectedCallLog.answertime.Replace("-", "").Replace(":", "").Replace(" ", "");
-                                        bool r = saveFileDialog.ShowDialog() ?? false;
-                                        if (r)
+                                        Application.Current.Dispatcher.Invoke(delegate ()
                                         {
-                                            savePath = saveFileDialog.FileName;
-                                            File.Copy(playFileName, savePath, true);
-                                            DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName("daochuwancheng"), Common.CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, MessageType.Info);
-                                        }
+                                            SaveFileDialog saveFileDialog = new SaveFileDialog();
+
+                                            saveFileDialog.Filter = filter;
+                                            saveFileDialog.Title = Common.CommonExcute.GetStringByName("daochuluyin");
+                                            saveFileDialog.FileName = Common.CommonExcute.GetStringByName("tonghualuyin") + SelectedCallLog.answertime.Replace("-", "").Replace(":", "").Replace(" ", "");
+                                            bool r = saveFileDialog.ShowDialog() ?? false;
+                                            if (r)
+                                            {
+                                                savePath = saveFileDialog.FileName;
+                                                File.Copy(playFileName, savePath, true);
+                                                DialogWindow.ShowMessage(Common.CommonExcute.GetStringByName("daochuwancheng"), Common.CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, MessageType.Info);
+                                            }
+                                        });
                                     }
                                     else
                                     {
