@@ -100,15 +100,15 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     if (PhoneNumberCheck(PhoneNumber))
                     {
+                        // The checked number is copied before the task starts, so the dial still
+                        // gets it once the keypad is emptied or changed.
+                        string phone = PhoneNumber;
                         Task.Factory.StartNew(() =>
                         {
                             try
                             {
                                 //电话号码保存
                                 AddPhoneLog();
-                                // The number is copied before PhoneNumber is cleared, so the dial
-                                // still gets it once the keypad is emptied.
-                                string phone = PhoneNumber;
                                 PhoneNumber = null;
                                 CommonExcute.ManualDial(Global.DeviceInfo, phone);
                             }
