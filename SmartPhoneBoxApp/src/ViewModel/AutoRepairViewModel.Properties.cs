@@ -27,8 +27,8 @@ namespace SmartPhoneBoxApp.ViewModel
             }
         }
         /// <summary>
-        /// Here the mapping is the other way round: Close4Enable is true when the text equals the
-        /// "dakai" resource string, and Open4Enable is true otherwise.
+        /// Same rule as Switch3Content. Open4Enable follows the "dakai" match and Close4Enable is
+        /// its opposite.
         /// </summary>
         public string Switch4Content
         {
@@ -39,8 +39,8 @@ namespace SmartPhoneBoxApp.ViewModel
             set
             {
                 switch4Content = value;
-                Open4Enable = !(value == CommonExcute.GetStringByName("dakai"));
-                Close4Enable = value == CommonExcute.GetStringByName("dakai") ? true : false;
+                Open4Enable = value == CommonExcute.GetStringByName("dakai") ? true : false;
+                Close4Enable = !(value == CommonExcute.GetStringByName("dakai"));
                 RaisePropertyChanged("Switch4Content");
             }
         }
