@@ -1372,7 +1372,7 @@ namespace SmartPhoneBoxApp.ViewModel
                 {
                     this.CallRemarkEnable = System.Windows.Visibility.Visible;
                     //获取电话匹配的设备
-                    var deviceInfo = Global.DeviceList.FirstOrDefault(t => t.deviceWorkState != DeivceWorkState.IDLE && t.deviceWorkState != DeivceWorkState.HANGUP);
+                    var deviceInfo = Global.DeviceList.FirstOrDefault(t => t.PhoneNumber == ValuePhone && t.deviceWorkState != DeivceWorkState.IDLE && t.deviceWorkState != DeivceWorkState.HANGUP);
                     if (deviceInfo != null)
                     {
                         var saveInfo = Global.SaveCallLogInfoList.FirstOrDefault(t => t.devicename == deviceInfo.deviceName);
