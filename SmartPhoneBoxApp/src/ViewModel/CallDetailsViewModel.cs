@@ -1153,10 +1153,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                 var whereSql = string.Empty;
                                 for (int i = 0; i < keyList.Count; i++)
                                 {
-                                    // Users who cannot see real numbers have masked text in the
-                                    // custom phone boxes. Those columns are skipped so the masked
-                                    // text is not written back.
-                                    if (!Global.IsLookHideNumber)//如果非查看实际号码则不允许修改
+                                    // When the custom phone boxes were shown masked (isPhoneEdit
+                                    // false), those columns are skipped so the masked text is not
+                                    // written back.
+                                    if (!isPhoneEdit)//如果非查看实际号码则不允许修改
                                     {
                                         if (GlobalDBList.DiyPhoneColumnsList.Any(t => t == keyList[i]))
                                         {
