@@ -185,9 +185,9 @@ namespace SmartPhoneBoxApp.Common
                         }
                         ISPSDK.ClosePort();
 
-                        // True means the transfer loop finished, not that every byte was accepted,
-                        // since a zero return also leaves the loop.
-                        result = true;
+                        // True only when every byte was accepted; a zero return or a failed write
+                        // leaves the loop early and gives false.
+                        result = i >= bin.Length;
                     }
                 }
             }
