@@ -1007,7 +1007,7 @@ namespace SmartPhoneBoxApp.Common
                     {
                         resultFile = downloadPath + "\\" + Path.GetFileName(webResponse.Headers["Content-Disposition"].Replace("attachment; filename=", string.Empty).Replace("\"", string.Empty));
                     }
-                    using (FileStream fileStream = System.IO.File.OpenWrite(resultFile))
+                    using (FileStream fileStream = System.IO.File.Create(resultFile))
                     {
                         int dataSize = 10 * 1024;
                         byte[] buffer = new byte[dataSize];
