@@ -1040,6 +1040,7 @@ namespace SmartPhoneBoxApp.Common
             catch (Exception ex)
             {
                 WriteException(ex);
+                resultFile = null;
             }
             return resultFile;
         }
