@@ -443,7 +443,7 @@ namespace SmartPhoneBoxApp.Common
                     }
                     int Part = (int)myResponse.ContentLength / 100;
                     //创建本地文件写入流
-                    using (FileStream fs = File.OpenWrite(fileName))
+                    using (FileStream fs = File.Create(fileName))
                     {
                         int length = 2048;
                         byte[] buf = new byte[2048];
