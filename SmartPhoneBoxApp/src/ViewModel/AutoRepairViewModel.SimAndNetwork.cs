@@ -277,10 +277,10 @@ namespace SmartPhoneBoxApp.ViewModel
             try
             {
                 var modulelx = -1;
-                // EV780 and EV785C are in different families here. EV780 is in neither list and
-                // falls through with nothing checked, even though the polling loop in Init accepts
-                // it.
-                if (Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV785 ||
+                // EV780 is in family 0 and EV785C in family 1, as in the net-type start-up of
+                // Global.DeviceStatus.
+                if (Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV780 ||
+                    Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV785 ||
                     Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV785B ||
                     Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV780MC ||
                     Common.Global.DeviceInfo?.deviceType == Common.DeviceType.EV782 ||
