@@ -49,14 +49,14 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
         public ICommand CommandImportModel { get; set; }
         /// <summary>
         /// Copies every flag from the default template into the dialog without saving anything. The
-        /// IsAdmin assignment has side effects: true switches every flag on, and false clears the
-        /// three "look all" flags. Flags assigned before it can be overwritten, so keep IsAdmin in
-        /// its current position unless that effect is wanted.
+        /// IsAdmin assignment has side effects (true switches every flag on, a change to false
+        /// clears the three "look all" flags), so it comes first and the template's flags follow it.
         /// </summary>
         private void ImportModel()
         {
             try
             {
+                IsAdmin = Config.PrivilegeModel.IsAdmin;
                 IsDeleteSMS = Config.PrivilegeModel.IsDeleteSMS;
                 IsDeleteCallLog = Config.PrivilegeModel.IsDeleteCallLog;
                 IsDeleteContacts = Config.PrivilegeModel.IsDeleteContacts;
@@ -70,7 +70,6 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 IsEditContacts = Config.PrivilegeModel.IsEditContacts;
                 IsLookAllSMS = Config.PrivilegeModel.IsLookAllSMS;
                 IsLookAllCallLog = Config.PrivilegeModel.IsLookAllCallLog;
-                IsAdmin = Config.PrivilegeModel.IsAdmin;
                 IsLookHideNumber = Config.PrivilegeModel.IsLookHideNumber;
                 IsPlayRecord = Config.PrivilegeModel.IsPlayRecord;
                 IsExportRecord = Config.PrivilegeModel.IsExportRecord;
@@ -179,6 +178,9 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                     {
                         // Kept so that Save updates this same row instead of creating a new one.
                         this.ID = m.ID;
+                        // The IsAdmin setter cascades into the other flags, so it runs first and
+                        // every loaded value below is kept.
+                        IsAdmin = m.IsAdmin;
                         IsDeleteSMS = m.IsDeleteSMS;
                         IsDeleteCallLog = m.IsDeleteCallLog;
                         IsDeleteContacts = m.IsDeleteContacts;
@@ -192,10 +194,6 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                         IsEditContacts = m.IsEditContacts;
                         IsLookAllSMS = m.IsLookAllSMS;
                         IsLookAllCallLog = m.IsLookAllCallLog;
-                        // The IsAdmin setter cascades into the other flags, so its position in
-                        // this list decides which loaded values survive. Flags assigned before it
-                        // are either forced to true or have their "look all" values cleared.
-                        IsAdmin = m.IsAdmin;
                         IsLookHideNumber = m.IsLookHideNumber;
                         IsPlayRecord = m.IsPlayRecord;
                         IsExportRecord = m.IsExportRecord;
@@ -230,6 +228,8 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                     // hidden.
                     RefEnable = Visibility.Collapsed;
                     this.ID = Config.PrivilegeModel.ID;
+                    // Same ordering rule as the database branch: IsAdmin comes first.
+                    IsAdmin = Config.PrivilegeModel.IsAdmin;
                     IsDeleteSMS = Config.PrivilegeModel.IsDeleteSMS;
                     IsDeleteCallLog = Config.PrivilegeModel.IsDeleteCallLog;
                     IsDeleteContacts = Config.PrivilegeModel.IsDeleteContacts;
@@ -243,9 +243,6 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                     IsEditContacts = Config.PrivilegeModel.IsEditContacts;
                     IsLookAllSMS = Config.PrivilegeModel.IsLookAllSMS;
                     IsLookAllCallLog = Config.PrivilegeModel.IsLookAllCallLog;
-                    // Same ordering rule as the database branch: IsAdmin overrides the flags set
-                    // before it.
-                    IsAdmin = Config.PrivilegeModel.IsAdmin;
                     IsLookHideNumber = Config.PrivilegeModel.IsLookHideNumber;
                     IsPlayRecord = Config.PrivilegeModel.IsPlayRecord;
                     IsExportRecord = Config.PrivilegeModel.IsExportRecord;
@@ -480,22 +477,23 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                     IsFP = false;
                 }
                 // Must come after the preset. When the value is true this sets IsAdmin to false,
-                // which clears the three "look all" flags; those are already false in the preset,
-                // so nothing changes.
+                // which clears the three "look all" flags only if the user was an admin; a
+                // standard user keeps the preset's values.
                 IsAdmin = !value;
             }
         }
         private bool isAdmin;
         /// <summary>
         /// The setter has side effects. True turns every right on and disables individual editing.
-        /// False re-enables editing and clears the "look all" rights for call logs, contacts and
-        /// SMS. The other flags keep their values.
+        /// False re-enables editing; only a change from admin to non-admin also clears the "look
+        /// all" rights for call logs, contacts and SMS. The other flags keep their values.
         /// </summary>
         public bool IsAdmin
         {
             get { return isAdmin; }
             set
             {
+                bool wasAdmin = isAdmin;
                 isAdmin = value;
                 // Editing individual rights is disabled while the user is an admin.
                 PrivilegeEnable = !value;
@@ -503,7 +501,7 @@ namespace SmartPhoneBoxApp.ViewModel.LanViewModel
                 {
                     SetAllPrivilege(value);
                 }
-                else
+                else if (wasAdmin)
                 {
                     IsLookAllCallLog = false;
                     IsLookAllContacts = false;
