@@ -23,9 +23,9 @@ namespace SmartPhoneBoxApp.Common
         /// Starts speech recognition for one device, choosing the path by which configuration is
         /// enabled: AISetStateInfo (account checked through AIInfoModel) first, else
         /// WebAIConfigInfo. Any exception stops the device's recognition, waits 1 s and calls this
-        /// method again.
+        /// method again, at most three times in a row (retryCount counts them).
         /// </summary>
-        private static void SpeechRecognStart(DeviceInfo excuteDeviceInfo)
+        private static void SpeechRecognStart(DeviceInfo excuteDeviceInfo, int retryCount = 0)
         {
             try
             {
@@ -1994,9 +1994,10 @@ namespace SmartPhoneBoxApp.Common
                 excuteDeviceInfo.WaveInEventAI?.StopRecording();
                 SpeechRecognStop(excuteDeviceInfo);
                 Thread.Sleep(1000);
-                // The retry has no attempt limit: each failing start calls this method again after
-                // 1 s.
-                SpeechRecognStart(excuteDeviceInfo);
+                // A start that keeps failing is retried three times, 1 s apart, then given up, so
+                // a lasting fault does not hold the caller's thread for ever.
+                if (retryCount < 3)
+                    SpeechRecognStart(excuteDeviceInfo, retryCount + 1);
             }
             finally
             {
