@@ -258,9 +258,9 @@ namespace SmartPhoneBoxApp.ViewModel
 
                     // These are real contactsinfo column names that a custom field may not take,
                     // compared without regard to letter case.
-                    List<string> SystemSql = new List<string> { "id", "groupid", "userid", "name", "phone", "remark", "smartphoneisowncreate", "hmdtype" };
+                    List<string> SystemSql = new List<string> { "id", "groupid", "userid", "name", "phone", "remark", "smartphoneisowncreate", "hmdtype", "importdatetime", "dialtime", "dialstate", "talkstate" };
 
-                    if (!SystemList.Any(t => t == content) && !ContactsColumnList.Any(t => t.name == content) && !SystemSql.Any(t => t.ToLower() == content.ToLower()))
+                    if (!SystemList.Any(t => t == content) && !ContactsColumnList.Any(t => t.name.ToLower() == content.ToLower()) && !SystemSql.Any(t => t.ToLower() == content.ToLower()))
                     {
                         string sql = $@"alter table contactsinfo add column {content} varchar(100)";
                         int r = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
@@ -323,6 +323,9 @@ namespace SmartPhoneBoxApp.ViewModel
         /// </summary>
         public void Edit()
         {
+            // Set while contactsinfo is renamed and the new table is not made yet; the catch then
+            // renames the old table back, so a refused create loses no contacts.
+            bool tableRenamed = false;
             try
             {
                 // Only custom columns (isedit) can be renamed. Delete has no such check.
@@ -340,13 +343,13 @@ namespace SmartPhoneBoxApp.ViewModel
                         var isphonecolumn = ge.isphonecolumn;
                         string sql = string.Empty;
                         DataTable dt = new DataTable();
-                        List<string> SystemSql = new List<string> { "id", "groupid", "userid", "name", "phone", "remark", "smartphoneisowncreate", "hmdtype" };
+                        List<string> SystemSql = new List<string> { "id", "groupid", "userid", "name", "phone", "remark", "smartphoneisowncreate", "hmdtype", "importdatetime", "dialtime", "dialstate", "talkstate" };
 
                         if (!ColumnsCheck(content))
                         {
                             return;
                         }
-                        if (content != SelectedContactsColumn.name && ContactsColumnList.Any(t => t.name == content))
+                        if (ContactsColumnList.Any(t => t.id != SelectedContactsColumn.id && t.name.ToLower() == content.ToLower()))
                         {
                             DialogWindow.ShowMessage($"{CommonExcute.GetStringByName("shuxing")} [{content}] {CommonExcute.GetStringByName("yicunzai")}", CommonExcute.GetStringByName("cuowu"), MessageBoxButton.OK, MessageType.Error);
                             return;
@@ -409,6 +412,7 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             SQLiteCommon.ExecuteSql(sql);
                         }
+                        tableRenamed = true;
                         List<string> ls = new List<string>();
                         string oldColumn = string.Empty;
                         // Localized display names set in Init are turned back into their real
@@ -506,6 +510,13 @@ namespace SmartPhoneBoxApp.ViewModel
                         //查询列字段，转移无变化的数据
                         sql = $@"select * from contactsinfo where 1 = 0";
                         DataTable dt2 = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(sql) : Global.LanDBCommon.GetDataTable(sql);
+                        // SQLite reports a refused create (a keyword as column name) only by an
+                        // empty read here; the shared database throws at the create itself.
+                        if (dt2.Columns.Count == 0)
+                        {
+                            throw new Exception($"create table contactsinfo failed for column [{content}]");
+                        }
+                        tableRenamed = false;
                         List<string> ls1 = new List<string>();
                         List<string> ls2 = new List<string>();
                         foreach (DataColumn item in dt2.Columns)
@@ -564,6 +575,19 @@ namespace SmartPhoneBoxApp.ViewModel
             catch (Exception ex)
             {
                 CommonExcute.WriteException(ex);
+                if (tableRenamed)
+                {
+                    string sql = "alter table contactsinfo_temp rename to contactsinfo";
+                    if (Global.ProgramType != PType.Local)
+                    {
+                        Global.LanDBCommon.ExecuteSql(sql);
+                    }
+                    else
+                    {
+                        SQLiteCommon.ExecuteSql(sql);
+                    }
+                    Init();
+                }
             }
         }
 
