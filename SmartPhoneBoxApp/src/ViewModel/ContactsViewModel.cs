@@ -2134,6 +2134,10 @@ namespace SmartPhoneBoxApp.ViewModel
                         {
                             Global.IsBusy = true;
                             Global.BusyIndicateMsg = CommonExcute.GetStringByName("zhengzaidaoru");
+                            // The whole group, not only the page shown: the page's query without
+                            // its limit, with the raw values the loops below read.
+                            string groupSql = string.Format("select a.*, a.phone as valuephone, a.hmdtype as system_hmdtype{0} {1}", string.Join("", GlobalDBList.DiyPhoneColumnsList.Select(t => string.Format(", a.{0} as system_{0}", t))), globalSQL);
+                            DataTable groupTable = Global.ProgramType == PType.Local ? SQLiteCommon.GetDataTableBySql(groupSql) : Global.LanDBCommon.GetDataTable(groupSql);
                             string sql = string.Empty;
                             int exists = 0;
                             List<string> existsList = new List<string>();                           
@@ -2163,10 +2167,10 @@ namespace SmartPhoneBoxApp.ViewModel
                                 if (dt != null && dt.Rows.Count > 0)
                                 {
                                     //判断去除重复
-                                    foreach (DataRow dr in ContactsTable.Rows)
+                                    foreach (DataRow dr in groupTable.Rows)
                                     {
-                                        Global.BusyIndicateMsg = string.Format("{0} ({1}/{2})", CommonExcute.GetStringByName("zhengzaijiancha"), ContactsTable.Rows.IndexOf(dr) + 1, ContactsTable.Rows.Count);
-                                        Global.IndicateProgressValue = (((double)ContactsTable.Rows.IndexOf(dr) + 1) / ContactsTable.Rows.Count);
+                                        Global.BusyIndicateMsg = string.Format("{0} ({1}/{2})", CommonExcute.GetStringByName("zhengzaijiancha"), groupTable.Rows.IndexOf(dr) + 1, groupTable.Rows.Count);
+                                        Global.IndicateProgressValue = (((double)groupTable.Rows.IndexOf(dr) + 1) / groupTable.Rows.Count);
                                         string valuePhone = dr["valuephone"].ToString();
                                         if (isImportDIYPhone)
                                         { 
@@ -2211,9 +2215,9 @@ namespace SmartPhoneBoxApp.ViewModel
                             List<string> columnList = new List<string> { "number", "iscall", "datetime", "hmdtype" };
                             if (Global.ProgramType == PType.LAN)
                                 columnList.Add("userid");
-                            int totalCount = ContactsTable.Rows.Count;
+                            int totalCount = groupTable.Rows.Count;
                             int currIndex = 1;
-                            foreach (DataRow dr in ContactsTable.Rows)
+                            foreach (DataRow dr in groupTable.Rows)
                             {
                                 Global.BusyIndicateMsg = string.Format("{0} ({1}/{2})", CommonExcute.GetStringByName("zhengzaidaoru"), currIndex, totalCount);
                                 Global.IndicateProgressValue = ((double)currIndex / totalCount);
