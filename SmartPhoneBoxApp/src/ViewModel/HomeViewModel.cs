@@ -1603,16 +1603,21 @@ namespace SmartPhoneBoxApp.ViewModel
 
                                     if (Global.ftpCommon.DownloadFile(SelectedCallLog.recordpath, playFileName))
                                     {
-                                        Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
-                                        saveFileDialog.Filter = filter;
-                                        saveFileDialog.Title = CommonExcute.GetStringByName("daochuluyin");
-                                        saveFileDialog.FileName = CommonExcute.GetStringByName("tonghualuyin") + SelectedCallLog.answertime.Replace("-", "").Replace(":", "").Replace(" ", "");
-                                        if (saveFileDialog.ShowDialog().GetValueOrDefault())
+                                        // The save dialog is opened on the UI thread, not on this
+                                        // download task.
+                                        Application.Current.Dispatcher.Invoke(() =>
                                         {
-                                            savePath = saveFileDialog.FileName;
-                                            File.Copy(playFileName, savePath, true);
-                                            WpfUIKit.Controls.DialogWindow.ShowMessage(CommonExcute.GetStringByName("daochuwancheng"), CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Info);
-                                        }
+                                            Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+                                            saveFileDialog.Filter = filter;
+                                            saveFileDialog.Title = CommonExcute.GetStringByName("daochuluyin");
+                                            saveFileDialog.FileName = CommonExcute.GetStringByName("tonghualuyin") + SelectedCallLog.answertime.Replace("-", "").Replace(":", "").Replace(" ", "");
+                                            if (saveFileDialog.ShowDialog().GetValueOrDefault())
+                                            {
+                                                savePath = saveFileDialog.FileName;
+                                                File.Copy(playFileName, savePath, true);
+                                                WpfUIKit.Controls.DialogWindow.ShowMessage(CommonExcute.GetStringByName("daochuwancheng"), CommonExcute.GetStringByName("tishi"), MessageBoxButton.OK, WpfUIKit.Controls.MessageType.Info);
+                                            }
+                                        });
                                     }
                                     else
                                     {
