@@ -382,7 +382,7 @@ namespace SmartPhoneBoxApp.Common
                     updateInfoModel.AliyunOssFileName = updateInfoModel.AliyunOssFileName.Split('/')[updateInfoModel.AliyunOssFileName.Split('/').Count() - 1];
                     updateInfoModel.AliyunOssFileName = updateInfoModel.AliyunOssFileName.Split('\\')[updateInfoModel.AliyunOssFileName.Split('\\').Count() - 1];
                     string fileNamePath = "TempDown\\SoftwareDown\\" + updateInfoModel.AliyunOssFileName;
-                    using (FileStream fs = File.OpenWrite(fileNamePath))
+                    using (FileStream fs = File.Create(fileNamePath))
                     {
                         using (Stream stream = result.Content)
                         {
