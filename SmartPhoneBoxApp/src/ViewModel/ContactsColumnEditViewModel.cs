@@ -264,9 +264,10 @@ namespace SmartPhoneBoxApp.ViewModel
                     {
                         string sql = $@"alter table contactsinfo add column {content} varchar(100)";
                         int r = Global.ProgramType == PType.Local ? SQLiteCommon.ExecuteSql(sql) : Global.LanDBCommon.ExecuteSql(sql);
-                        // Any result that is not negative counts as success, so the catalog rows
-                        // are written only after the column exists.
-                        if (r > -1)
+                        // The shared database throws when it refuses the column; SQLite returns 0
+                        // either way, so there the column is looked up. The catalog rows are
+                        // written only after the column exists.
+                        if (r > -1 && (Global.ProgramType != PType.Local || SQLiteCommon.GetDataTableBySql("select * from contactsinfo where 1 = 0").Columns.Contains(content)))
                         {
                             // SQLite stores the flag as the string 'true', while the shared
                             // database takes a boolean literal. This is why Init reads isedit with
